@@ -4,8 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using MySql.Data.MySqlClient;
 using System.Data.SQLite;
-using WelmeBex.HL7RTM;
-using HL7;
 
 namespace DAL
 {

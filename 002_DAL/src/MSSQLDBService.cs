@@ -597,8 +597,8 @@ namespace DAL
             StringBuilder sqlStr = new StringBuilder();
             sqlStr.AppendLine("SELECT TOP (100) PERCENT * ");
             sqlStr.AppendLine("FROM " + QueueTableName);
-            sqlStr.AppendLine("WHERE (que_status = " + ((int)(QueueRow.QStatusts.FullFinish)).ToString() + ") OR (que_status = "
-                                + ((int)(QueueRow.QStatusts.Error)).ToString() + ") AND ");
+            sqlStr.AppendLine("WHERE (que_status = " + ((int)(IHL7.MessageStatus.Ready)).ToString() + ") OR (que_status = "
+                                + ((int)(IHL7.MessageStatus.Error)).ToString() + ") AND ");
 
             if (RetryFrequency > 0)
             {

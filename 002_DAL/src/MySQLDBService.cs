@@ -544,8 +544,8 @@ namespace DAL
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("SELECT * FROM " + QueueTableName);
-            sb.AppendLine("WHERE (que_status = " + (((int)HL7State.READY).ToString()) + ") OR (que_status = " + 
-                                                    (((int)HL7State.NotAnsweredBack).ToString()) + ") AND ");
+            sb.AppendLine("WHERE (que_status = " + (((int)IHL7.MessageStatus.Ready).ToString()) + ") OR (que_status = " + 
+                                                    (((int)IHL7.MessageStatus.Error).ToString()) + ") AND ");
             sb.AppendLine("(que_retry_count < " + MaximumRetries + ") AND ");
 
             float retryFrq = RetryFrequency / 60f / 60f / 24f;
@@ -643,7 +643,7 @@ namespace DAL
         public void InsertDICOMApplication(string alias, string ae_title, string host, string port, string TS_group)
         {
             if (TS_group != "None")
-                ExecuteQuery("INSERT INTO DICOM_APPLICATIONS(alias,ae_title,host,port) VALUES ('" +
+                ExecuteQuery("INSERT INTO DICOM_APPLICATIONS(alias,ae_title,host,port,dcm_profile) VALUES ('" +
                 EscapeValue(alias) + "','" + EscapeValue(ae_title) + "','" + EscapeValue(host) + "'," + FormatPort(port) + ",'" + EscapeValue(TS_group) + "')", false);
             else
                 ExecuteQuery("INSERT INTO DICOM_APPLICATIONS(alias,ae_title,host,port) VALUES ('" +
@@ -707,7 +707,7 @@ namespace DAL
             sb.AppendLine(",que_app_name");
             sb.AppendLine(",que_app_facility)");
             sb.AppendLine("VALUES");
-            sb.AppendLine("(" + ((int)HL7State.READY).ToString());
+            sb.AppendLine("(" + ((int)IHL7.MessageStatus.Ready).ToString());
             sb.AppendLine(",NOW()");
             sb.AppendLine(",'" + EscapeValue(EventType.Replace("^","")) + "'");
             sb.AppendLine(",'" + EscapeValue(TableName) + "'");

@@ -233,7 +233,6 @@ namespace DAL
             {
                 _connection.Close();
                 SQLiteConnection.ClearPool(_connection);
-                _connection.Dispose();
             }
         }
 
@@ -695,7 +694,7 @@ namespace DAL
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("SELECT * FROM " + QueueTableName);
-            sb.AppendLine(@"WHERE ((que_status = " + ((int)QueueMessageStatusHelper.Waiting).ToString() + ") OR (que_status = " + ((int)QueueMessageStatusHelper.Error).ToString() + ")) AND ");
+            sb.AppendLine(@"WHERE ((que_status = " + ((int)IHL7.MessageStatus.Ready).ToString() + ") OR (que_status = " + ((int)IHL7.MessageStatus.Error).ToString() + ")) AND ");
             sb.AppendLine(@"(que_retry_count < " + MaximumRetries + ") AND ");
 
             //Transform seconds to days
@@ -768,7 +767,7 @@ namespace DAL
         public void InsertDICOMApplication(string alias, string ae_title, string host, string port, string TS_group)
         {
             if (TS_group != "None")
-                ExecuteQuery("INSERT INTO DICOM_APPLICATIONS(alias,ae_title,host,port) VALUES ('" + EscapeSqlString(alias) + "','" + EscapeSqlString(ae_title) + "','" + EscapeSqlString(host) + "'," + port + ",'" + EscapeSqlString(TS_group) +"')", false);
+                ExecuteQuery("INSERT INTO DICOM_APPLICATIONS(alias,ae_title,host,port,dcm_profile) VALUES ('" + EscapeSqlString(alias) + "','" + EscapeSqlString(ae_title) + "','" + EscapeSqlString(host) + "'," + port + ",'" + EscapeSqlString(TS_group) +"')", false);
             else
                 ExecuteQuery("INSERT INTO DICOM_APPLICATIONS(alias,ae_title,host,port) VALUES ('" + EscapeSqlString(alias) + "','" + EscapeSqlString(ae_title) + "','" + EscapeSqlString(host) + "'," + port + ")", false);
         }

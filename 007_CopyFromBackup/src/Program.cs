@@ -27,6 +27,8 @@ namespace CopyFromBackup
                         Directory.CreateDirectory(_CleanCopyFolder);
                     }
 
+                    UpdateViews();
+
                     CopyFileToCleanDefinitions("HL7Mapper.exe.config");
                     CopyFileToCleanDefinitions("HL7Receiver.exe.config");
                     CopyFileToCleanDefinitions("HL7Sender.exe.config");
