@@ -64,7 +64,7 @@ namespace DICOMHandler
             // once a sequence is loaded its inner sequences are loaded too.
             LoadFromIterator(it, doc, el, StructureOnly,MainLevelOnly);
 
-            if (it != null)
+            if (it != null && System.Runtime.InteropServices.Marshal.IsComObject(it))
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(it);
             return doc;
         }
@@ -173,7 +173,7 @@ namespace DICOMHandler
                 DCXELMIterator it = obj.iterator();
                 // MainLevelOnly is false here, so sequences inside items are always expanded.
                 LoadFromIterator(it, doc, al, StructureOnly,false);
-                if (it != null)
+                if (it != null && System.Runtime.InteropServices.Marshal.IsComObject(it))
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(it);
                 if (!firstTime)
                 {
