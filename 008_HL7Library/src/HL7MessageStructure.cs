@@ -196,13 +196,6 @@ namespace HL7Library
                                     parent.AddEntity(ali);
                                 }
                             }
-                            else
-                            {
-                                // Unknown group names are handled here, but the trailing text is
-                                // read again for plain segments, so segments after the bracket can
-                                // be added once here and again at the next step.
-                                ProceedSegments(after.Trim(), parent, _allSegments);
-                            }
 
                         }
                     }
@@ -216,6 +209,11 @@ namespace HL7Library
                         {
                             parent.AddEntity(seg);
                         }
+                    }
+                    // Plain segments after the last bracket follow this segment.
+                    if (toAdd && nextBracketIdx == -1)
+                    {
+                        ProceedSegments(after, parent, _allSegments);
                     }
                 }
                 //здесь аналогичный процесс для текста для segment

@@ -171,6 +171,7 @@ namespace HL7MAPPING
                         break;
                     // number
                     case "int":                    
+                    case "integer":
                     case "bigint":
                     case "binary":
                     case "bit":                    

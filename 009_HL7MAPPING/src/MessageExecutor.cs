@@ -771,10 +771,10 @@ namespace HL7MAPPING
                             return false;
                     }
                 }
-                else if (ndTp == NodeType.None)
+                else if (ndTp == NodeType.None || ndTp == NodeType.Alias)
                 {
-                    // An unrecognised node is taken as an alias level; its name is added to the
-                    // path and its children are processed with that path.
+                    // An alias (group) node or an unrecognised node is taken as an alias level; its
+                    // name is added to the path and its children are processed with that path.
                     XPath += (XPath != "" ? "/" : "") + nod.Name;
                     if (!FillNestedValues(DocElName, XPath, nod, messText, EvType, ref ErrMess)) return false;
                 }

@@ -89,7 +89,7 @@ namespace HL7MAPPING
                     break;
                 }
         }
-        public void SetFieldValue(string FieldName, string FieldValue,RulesDirection dir,bool MonthBeforeDay,bool ConvertXML)
+        public void SetFieldValue(string FieldName, string FieldValue,RulesDirection dir,bool MonthBeforeDay,bool ConvertXML = true)
         {
             foreach (ProceedTableColumn clm in _proceededClmns)
                 if (clm.ColumnInfo.ColumnName.ToUpper() == FieldName.ToUpper())
@@ -110,7 +110,7 @@ namespace HL7MAPPING
                     // in lower case.
                     if (fType == "datetime" || fType == "smalldatetime" || fType == "date")
                     {
-                        if (dir == RulesDirection.FromIB)
+                        if (dir == RulesDirection.Inbound)
                         {
                             val = FormatInboundDate(val);
                         }
@@ -123,7 +123,7 @@ namespace HL7MAPPING
                     // Inbound values are written to the insert-side value, outbound values to the
                     // value read by GetFieldValue, so the two directions never overwrite each
                     // other.
-                    if (dir == RulesDirection.FromIB)
+                    if (dir == RulesDirection.Inbound)
                         clm.ColumnValueForInboundMessage = val;
                     else
                         clm.ColumnValue = val;

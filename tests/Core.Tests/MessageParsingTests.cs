@@ -43,6 +43,20 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void SegmentsAfterABracketKeepTheirPlaceInTheStructure()
+        {
+            string xml = Read(Adt).WriteMessageStructureToXML("ADTA01");
+            string[] order = { "<MSH", "<EVN", "<PID", "<NK1", "<PV1", "<PV2", "<AL1", "<DG1" };
+            int at = -1;
+            foreach (string seg in order)
+            {
+                Assert.True(xml.IndexOf(seg) > at, seg);
+                at = xml.IndexOf(seg);
+            }
+            Assert.Equal(xml.IndexOf("<PV1"), xml.LastIndexOf("<PV1"));
+        }
+
+        [Fact]
         public void GroupOfOruR01IsParsed()
         {
             string oru = "MSH|^~\\&|LAB|F|HIS|F|20240101||ORU^R01|M2|P|2.5.1\r" +

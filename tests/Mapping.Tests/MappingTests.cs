@@ -1,0 +1,148 @@
+using System;
+using System.Data;
+using System.IO;
+using DAL;
+using HL7Library;
+using HL7MAPPING;
+using IHL7;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Mapping.Tests
+{
+    // HL7Rules as HL7Service calls it, on a copy of the built-in database and the shipped rules file.
+    public class MappingTests
+    {
+        static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
+
+        const string Adt =
+            "MSH|^~\\&|SENDER|SFAC|RECEIVER|RFAC|20240101120000||ADT^A01|MSG00001|P|2.5.1\r" +
+            "EVN|A01|20240101120000\r" +
+            "PID|1||12345^^^HOSP^MR||DOE^JOHN||19700102|M\r" +
+            "PV1|1|I|WARD^101||||SMITH^ANN\r";
+
+        readonly string _conn;
+
+        public MappingTests()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "map" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string db = Path.Combine(dir, "DicomServer.db");
+            File.Copy(Path.Combine(Folder, "DicomServer.db"), db);
+            _conn = "Data Source=" + db + "; Version=3;";
+            DBService.LoadCurrentDBService(_conn, "SQLite", true);
+        }
+
+        static IMessage Read(string text)
+        {
+            IMessage msg = FlavorFactory.CreateFlavor(Folder, ".251", "\r").CreateMessage();
+            msg.Read(text);
+            return msg;
+        }
+
+        HL7Rules LoadRules(string path)
+        {
+            HL7Rules rules = new HL7Rules(_conn);
+            string err = "";
+            rules.ReloadRulesFromXML(path, ref err);
+            Assert.Equal("", err);
+            return rules;
+        }
+
+        // As MappingMessageProcessor.Process maps one inbound message with the default rules.
+        static bool MapInbound(HL7Rules rules, string text, ref string err)
+        {
+            IMessage msg = Read(text);
+            string ett = msg.GetMessageType().Replace("^", "");
+            rules.ReadRulesFromLoadedXML(RulesDirection.Inbound, ett);
+            Assert.True(rules.IsRulesDefined() && rules.Enabled);
+            return rules.ProceedMessage(msg.WriteXML(), false, text, ett, "\r", false, ref err);
+        }
+
+        [Fact]
+        public void AdtA01IsMappedIntoPatientAndVisitRowsAndQueued()
+        {
+            string err = "";
+            Assert.True(MapInbound(LoadRules(Path.Combine(Folder, "built_in_mapping.HL7KIT")), Adt, ref err), err);
+
+            DataRow pat = DBService.GetAllDataFromTable("ADT_PATIENT").Rows[0];
+            Assert.Equal("12345", pat["patient_id"]);
+            Assert.Equal("DOE", pat["family_name"]);
+            Assert.Equal("JOHN", pat["given_name"]);
+            Assert.Equal(new DateTime(1970, 1, 2), Convert.ToDateTime(pat["birth_date"]));
+            Assert.Equal("M", pat["sex"]);
+            Assert.Equal(Adt, pat["message_text"]);
+
+            DataTable visits = DBService.GetAllDataFromTable("ADT_VISIT");
+            Assert.Single(visits.Rows);
+            Assert.Equal(pat["patient_uid"].ToString(), visits.Rows[0]["patient_uid"].ToString());
+            Assert.Equal("I", visits.Rows[0]["patient_class"]);
+            Assert.Equal("WARD^101", visits.Rows[0]["assigned_location"]);
+            Assert.Equal("SMITH^ANN", visits.Rows[0]["attending_doctor"]);
+
+            DataRow que = DBService.GetAllDataFromTable("HL7_QUEUE").Rows[0];
+            Assert.Equal("ADTA01", que["que_event_type"].ToString().Trim());
+            Assert.Equal(pat["patient_uid"].ToString(), que["que_start_value"].ToString());
+        }
+
+        [Fact]
+        public void OutboundAdtA01IsBuiltFromTheRows()
+        {
+            HL7Rules rules = LoadRules(Path.Combine(Folder, "built_in_mapping.HL7KIT"));
+            string text = "", err = "";
+            Assert.True(MapInbound(rules, Adt, ref err), err);
+            DataRow que = DBService.GetAllDataFromTable("HL7_QUEUE").Rows[0];
+
+            // As MappingMessageCreator.Create builds the message of a queue row.
+            rules.ReadRulesFromLoadedXML(RulesDirection.Outbound, "ADTA01");
+            Assert.Equal("ADT_PATIENT", rules.StartTable);
+            ExecuteConfiguration conf = new ExecuteConfiguration("^~\\&", "HL7SERVICE", "FAC", "RECV", "RFAC",
+                "False", "ADT^A01", "Q1", "", "2.5.1", "", "");
+            string structure = FlavorFactory.CreateFlavor(Folder, ".251", "\r").CreateMessage().WriteMessageStructureToXML("ADTA01");
+            Assert.True(rules.BuildMessage(Convert.ToInt64(que["que_start_value"]), structure, "\r", ref text, conf, ref err), err);
+
+            IMessage msg = Read(text);
+            Assert.Equal("ADT^A01", msg.GetMessageType());
+            Assert.Equal("MSH", msg.ReadFirstSegm());
+            Assert.Equal("Q1", msg.ReadFieldValue(10));
+            Assert.Equal("EVN", msg.ReadNextSegment());
+            Assert.Equal("A01", msg.ReadFieldValue(1));
+            Assert.Equal("PID", msg.ReadNextSegment());
+            Assert.Equal("12345", msg.ReadFieldValue(3));
+            Assert.Equal("DOE^JOHN", msg.ReadFieldValue(5));
+            Assert.StartsWith("19700102", msg.ReadFieldValue(7));
+            Assert.Equal("PV1", msg.ReadNextSegment());
+            Assert.Equal("WARD^101", msg.ReadFieldValue(3));
+            Assert.Equal("SMITH^ANN", msg.ReadFieldValue(7));
+        }
+
+        [Fact]
+        public void RulesInsideAGroupWriteARowPerSegmentInOneTransaction()
+        {
+            DBService.ExecuteQuery("CREATE TABLE ORU_RESULT(id INTEGER PRIMARY KEY AUTOINCREMENT, code varchar(20), value varchar(20) CHECK (value <> 'BAD'))", false);
+            DBService.LoadCurrentDBService(_conn, "SQLite", true);
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".HL7KIT");
+            File.WriteAllText(path, "<RULES><Inbound><ORUR01>" +
+                "<Rule MsgAlias='RESULTS' MsgSegment='OBX' MsgField='ObservationIdentifier' SeqNum='3' TblName='ORU_RESULT' TblField='code' />" +
+                "<Rule MsgAlias='RESULTS' MsgSegment='OBX' MsgField='ObservationValue' SeqNum='5' TblName='ORU_RESULT' TblField='value' />" +
+                "</ORUR01></Inbound><Outbound /></RULES>");
+            HL7Rules rules = LoadRules(path);
+            const string Oru = "MSH|^~\\&|LAB|LFAC|HIS|HFAC|20240101120000||ORU^R01|MSG2|P|2.5.1\rPID|1||12345\rOBR|1||A1\r";
+            string err = "";
+
+            Assert.True(MapInbound(rules, Oru + "OBX|1|ST|GLU||5.5\rOBX|2|ST|NA||140\r", ref err), err);
+            DataTable res = DBService.GetAllDataFromTable("ORU_RESULT");
+            Assert.Equal(2, res.Rows.Count);
+            Assert.Equal("GLU", res.Rows[0]["code"]);
+            Assert.Equal("5.5", res.Rows[0]["value"]);
+            Assert.Equal("NA", res.Rows[1]["code"]);
+            Assert.Equal("140", res.Rows[1]["value"]);
+
+            // A row that the database refuses rolls back the rows of the same message before it.
+            Assert.False(MapInbound(rules, Oru + "OBX|1|ST|GLU||6.1\rOBX|2|ST|NA||BAD\r", ref err));
+            Assert.Contains("INSERT INTO ORU_RESULT", err);
+            Assert.Equal(2, DBService.GetAllDataFromTable("ORU_RESULT").Rows.Count);
+        }
+    }
+}
