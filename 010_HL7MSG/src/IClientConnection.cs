@@ -6,7 +6,7 @@ namespace HL7MSG
     /// Client side that sends a request, as a message or XML text, within the envelope bytes and
     /// reads back the response.
     /// </summary>
-    public interface IClientConnection
+    public interface IClientConnection : IDisposable
     {
         void SendRequest(IHL7.IMessage msg, byte[] envelopStart, byte[] envelopEnd, int MaxMessageLength);
         void SendRequest(String XMLV2, byte[] envelopStart, byte[] envelopEnd, int MaxMessageLength);

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Text;
 using System.Diagnostics;
 
-using HL7PRO;
 using IHL7;
 
 namespace HL7MSG

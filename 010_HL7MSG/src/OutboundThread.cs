@@ -5,7 +5,6 @@ using System.Configuration;
 using System.Threading;
 using System.Net.Sockets;
 
-using HL7PRO;
 using DAL;
 using IHL7;
 

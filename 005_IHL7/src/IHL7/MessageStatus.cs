@@ -10,6 +10,12 @@ namespace IHL7
         Error = 3,
         Processing = 4,
         Done = 5,		
-		Failed = 6
+		Failed = 6,
+        // Outbound results, stored in the queue table: a sent row is done, a failed one is
+        // retried as Error.
+        Sent = Done,
+        SentError = Error,
+        MessageIsSaved = Sent,
+        MessageNotSaved = SentError
     };
 }
