@@ -163,11 +163,10 @@ namespace HL7Receiver
                 {
                     Process myProcess = new Process();
                     myProcess.StartInfo.FileName = _conf.ExePath;
-                    // Selected paths are joined with no separator, so when more than one flag is
-                    // set the program gets them run together as one argument string.
-                    myProcess.StartInfo.Arguments = (_conf.HL7Param ? sFileName : "") 
-                        + (_conf.XmlParam ? sxmlFileName : "") 
-                        + (_conf.XmlParamV2 ? sxmlFileNameV2 : "") ;
+                    // Each selected path is passed as its own quoted parameter.
+                    myProcess.StartInfo.Arguments = ((_conf.HL7Param ? "\"" + sFileName + "\" " : "") 
+                        + (_conf.XmlParam ? "\"" + sxmlFileName + "\" " : "") 
+                        + (_conf.XmlParamV2 ? "\"" + sxmlFileNameV2 + "\"" : "")).Trim();
                     myProcess.Start();
                 }
 

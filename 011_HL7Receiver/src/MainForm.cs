@@ -143,6 +143,7 @@ namespace HL7Receiver
             // file names straight onto PathToVers (for example "HL7Receiver.ttd" and
             // "Examples\\ADRA19.hl7"), so the trailing separator must stay.
             PathToVers = PathToVers.Remove(PathToVers.LastIndexOf("\\") + 1);
+            LoadGUI();
             try
             {
                 string path = Path.Combine(PathToVers, "HL7Receiver.exe");
@@ -203,7 +204,10 @@ namespace HL7Receiver
         /// </summary>
         private void CreateInboundThread(bool AfterStop)
         {
-            // set message processor
+            // set message processor; a restart closes the previous one's log file first, so the
+            // new processor can open the same file
+            if (fsProcess != null)
+                fsProcess.StopLogToFile();
             fsProcess = new FileSaveMessageProcessing();
             // The Run EXE value passed on is the derived one, not the raw check box state (see
             // GetIsRunExe).
@@ -328,6 +332,7 @@ namespace HL7Receiver
             catch (Exception) { }
             // Settings are persisted to disk before the listener is stopped.
             SaveAllConfigValues(true);
+            SaveGUI();
             try
             {
                 // Kept inside try because _inThread is null when the user has already pressed
