@@ -9,7 +9,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using HL7MSG;
-using MessagesListHandler;
 using HL7MAPPING;
 using IHL7;
 namespace CommonControls
@@ -94,8 +93,8 @@ namespace CommonControls
             InitializeComponent();
             // Both combos are owner-drawn, and each takes its item text and flags from the
             // callbacks at the end of the class.
-            this.cmbEventTypes.GetItemValuesHandler = new GetItemValues(this.cmbEventTypesGetItemValues);
-            this.cmbLoadedFiles.GetItemValuesHandler = new GetItemValues(this.cmbLoadedFilesGetItemValues);
+            this.cmbEventTypes.GetItemValuesHandler = new HL7ComboBox.GetItemValues(this.cmbEventTypesGetItemValues);
+            this.cmbLoadedFiles.GetItemValuesHandler = new HL7ComboBox.GetItemValues(this.cmbLoadedFilesGetItemValues);
         }
 
         List<EventEntry> _events;

@@ -10,12 +10,14 @@ namespace CommonControls
 
     /// <summary>
     /// Editor lets the user edit the text. Mapper makes the text box read-only and enables dragging
-    /// from the tree.
+    /// from the tree. Sender and XML are other names of Editor.
     /// </summary>
     public enum MessageViewType
     {
         Mapper = 1,
-        Editor = 0
+        Editor = 0,
+        Sender = Editor,
+        XML = Editor
     }
 
     #endregion //"public enums"

@@ -17,7 +17,7 @@ namespace CommonControls
 	{
 		#region Members
 
-		private ArrayList _msgNames;
+		private ArrayList _msgNames = new ArrayList();
 
 		private List<string> EvTypes;
 
@@ -155,6 +155,7 @@ namespace CommonControls
 				if (sParsedMsg != sReceivedMsg)
 				{
 					_Mediator.SetMessageText("");
+					_Mediator.SetMessageText(FixMessageTextToGUI(sParsedMsg));
 					return "";
 				}
 				else

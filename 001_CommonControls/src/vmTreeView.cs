@@ -67,7 +67,7 @@ namespace CommonControls
             // The dragged node is selected before the drag starts. The tree's parent must
             // implement IDragDrop.
             _MyTreeView.SelectedNode = e.Item as TreeNode;
-            ((_MyTreeView.Parent as IDragDrop).DoMyDragDrop(e.Item, DragDropEffects.Move));
+            (_MyTreeView.Parent as IDragDrop).DoMyDragDrop(e.Item, DragDropEffects.Move);
         }
         protected void OnLoadMessageEnd()
         {

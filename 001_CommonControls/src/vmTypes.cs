@@ -7,7 +7,6 @@ namespace CommonControls
 	{
 		void DoMyDragDrop(Object data, DragDropEffects allowedEffects);
 	}
-	public enum MessageViewType { Sender, Mapper }
 
 	/// <summary>
 	/// Tells the mediator how to highlight the text: whole message, alias, segment, field or field
