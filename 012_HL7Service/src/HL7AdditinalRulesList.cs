@@ -76,7 +76,7 @@ namespace HL7Service
                 UseDefault = false;
 
                 int indInConfig = -1;
-                RemoteApplicationElement rae = _config.FindRemoteApplicationByNameAndFacility(AppName, AppFacility, ref indInConfig);
+                RemoteApplicationElement rae = _config.FindRemoteApplicationByNameAndFacility(AppName, AppFacility, out indInConfig);
                 if ((rae == null) || (!rae.UseSpecificXML))
                 {
                     UseDefault = true;
