@@ -164,7 +164,7 @@ namespace HL7MSG
                 updateNeeded = true;
             }
 
-            if (updateNeeded && SaveToFile) { config.Save(ConfigurationSaveMode.Modified); }
+            if (updateNeeded && SaveToFile) { config.Save(ConfigurationSaveMode.Full); }
             return updateNeeded;
         }
 
@@ -183,7 +183,7 @@ namespace HL7MSG
                 updateNeeded = true;
             }
 
-            if (updateNeeded && SaveToFile) { config.Save(ConfigurationSaveMode.Modified); }
+            if (updateNeeded && SaveToFile) { config.Save(ConfigurationSaveMode.Full); }
             return updateNeeded;
         }
 
@@ -202,7 +202,7 @@ namespace HL7MSG
                 updateNeeded = true;
             }
 
-            if (updateNeeded && SaveToFile) { config.Save(ConfigurationSaveMode.Modified); }
+            if (updateNeeded && SaveToFile) { config.Save(ConfigurationSaveMode.Full); }
             return updateNeeded;
         }
 
@@ -315,7 +315,7 @@ namespace HL7MSG
                 updateNeeded = true;
             }
 
-            if (updateNeeded && SaveToFile) { config.Save(ConfigurationSaveMode.Modified); }
+            if (updateNeeded && SaveToFile) { config.Save(ConfigurationSaveMode.Full); }
             return updateNeeded;
         }
 

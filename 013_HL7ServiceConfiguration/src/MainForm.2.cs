@@ -10,7 +10,6 @@ using System.Configuration;
 using HL7MSG;
 using DAL;
 using CommonControls;
-using HL76213;
 using HL7ServiceConfiguration.Properties;
 
 namespace HL7ServiceConfiguration
@@ -110,7 +109,7 @@ namespace HL7ServiceConfiguration
                     // The data layer is loaded with the current string and provider before
                     // CheckQueueTable runs further down, which depends on it.
                     DBService.LoadCurrentDBService( txtConnectionString.Text, GetProviderName(), true );
-                    btnBuiltIn.Enabled = rbMSSQL.Checked && !txtConnectionString.Text.Contains( "VELNOREL" );
+                    btnBuiltIn.Enabled = rbMSSQL.Checked && !txtConnectionString.Text.Contains( "RZ_DICOM_HL7" );
                     btnWizard.Visible = rbMSSQL.Checked || rbSQLite.Checked;
                     toolTipMain.SetToolTip( btnWizard,rbMSSQL.Checked ? "Run UDL connection wizard" : "Select SQLite Data Base file" );
                 }
@@ -185,7 +184,7 @@ namespace HL7ServiceConfiguration
 
             int defaultMetaIndex = -1;
 
-            var Approutes = ConfigurationHandler.Load_Remote_Applications_List( config, ref RemoteApplicationsConfigurationSection, ref defaultMetaIndex );
+            var Approutes = ConfigurationHandler.Load_Remote_Applications_List( config, out RemoteApplicationsConfigurationSection, out defaultMetaIndex );
 
             // In single-destination mode the grid shows at most the default route, as a list of
             // one; with no default the list is empty. In multiple-destination mode every route is
@@ -486,7 +485,7 @@ namespace HL7ServiceConfiguration
 
                     }
                     else
-                        config.Save( ConfigurationSaveMode.Modified );
+                        config.Save( ConfigurationSaveMode.Full );
 
                     if( ShowSuccess )
                         MessageBox.Show( "Configuration saved!", "OK", MessageBoxButtons.OK, MessageBoxIcon.Information );

@@ -327,7 +327,7 @@ namespace HL7ServiceConfiguration
                     ClearRemoteApplicationData();
                 }
                 // Save runs even when the user answers No; it then writes no collection change.
-                config.Save(ConfigurationSaveMode.Modified);
+                config.Save(ConfigurationSaveMode.Full);
             }
             catch (Exception ex)
             {
@@ -472,7 +472,7 @@ namespace HL7ServiceConfiguration
                     }
                     // The configuration file is written right after each insert or update, apart
                     // from the main Save menu.
-                    config.Save(ConfigurationSaveMode.Modified);
+                    config.Save(ConfigurationSaveMode.Full);
                 }
                 catch (Exception ex)
                 {

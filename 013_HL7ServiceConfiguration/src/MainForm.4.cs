@@ -9,6 +9,7 @@ using System.IO;
 using System.ServiceProcess;
 using SOLVINIX.LicenseLib;
 using HL7MSG;
+using HL7Receiver;
 
 namespace HL7ServiceConfiguration
 {
@@ -296,7 +297,7 @@ namespace HL7ServiceConfiguration
                     // tools' configs are still updated afterwards.
                     config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ConnectionString = txtConnectionString.Text;
                     config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ProviderName = this.GetProviderName();
-                    config.Save(System.Configuration.ConfigurationSaveMode.Modified);
+                    config.Save(System.Configuration.ConfigurationSaveMode.Full);
                 }
                 catch (Exception)
                 {

@@ -734,13 +734,11 @@ namespace HL7ServiceConfiguration
             {
                 _notifyicon.Text = "HL7 Service is not installed";
                 _notifyicon.Icon = Resources.settings;
-                // This branch is about the HL7 service but sets the DICOM menu item's text and
-                // state. The HL7 start item is left unchanged.
-                startDICOMToolStripMenuItem.Text = "HL7 Service is not installed";
-                startDICOMToolStripMenuItem.Image = null;
+                startHL7ToolStripMenuItem.Text = "HL7 Service is not installed";
+                startHL7ToolStripMenuItem.Image = null;
                 toolStripMenuItemStart.Enabled = false;
                 toolStripMenuItemStop.Enabled = false;
-                startDICOMToolStripMenuItem.Enabled = false;
+                startHL7ToolStripMenuItem.Enabled = false;
             }
 
             try

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.ServiceProcess;
 using System.Diagnostics;
+using HL7Receiver;
 
 namespace HL7ServiceConfiguration
 {
@@ -111,7 +112,6 @@ namespace HL7ServiceConfiguration
 			{
 				if (myService != null)
 				{
-					myService.Close();
 					myService.Dispose();
 				}
 			}
@@ -162,7 +162,6 @@ namespace HL7ServiceConfiguration
 			{
 				if (myService != null)
 				{
-					myService.Close();
 					myService.Dispose();
 				}
 			}

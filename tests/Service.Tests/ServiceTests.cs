@@ -116,12 +116,17 @@ namespace Service.Tests
             int port = FreePort();
             // A 1.3 config: the 1.4 keys are missing and the start adds them.
             MakeFolder(FreePort(), new string[] { "ListenerPort", port.ToString(), "BasicSecurity", "1", "MaxMessageLength", null, "MultipleDestinations", null });
+            // ... and a remote application entry older than 2.3, which the start upgrades too.
+            Configuration old = ConfigurationManager.OpenExeConfiguration(Path.Combine(_folder, "HL7Service.exe"));
+            ((RemoteApplicationsConfigurationHandler)old.Sections["RemoteApplications"]).RemoteApplications[0].Version = "0.0";
+            old.Save(ConfigurationSaveMode.Full);
 
             StartConsole();
             Assert.True(WaitFor(() => Listening(port)));
             Configuration config = ConfigurationManager.OpenExeConfiguration(Path.Combine(_folder, "HL7Service.exe"));
             Assert.Equal("16384", config.AppSettings.Settings["MaxMessageLength"].Value);
             Assert.Equal(port.ToString(), config.AppSettings.Settings["ListenerPort"].Value);
+            Assert.Equal("2.3", ((RemoteApplicationsConfigurationHandler)config.Sections["RemoteApplications"]).RemoteApplications[0].Version);
 
             string id = "S1" + Environment.TickCount;
             Assert.Contains("MSA|AA|MSG1", Send(port, string.Format(Adt, id)));
