@@ -74,6 +74,7 @@ namespace HL7MSG
                         {
                             config.ParseSendingApplicationData(msg.ToString(), out SendAppName, out SendAppFacility);
                             XMLArrived = true;
+                            msgStr = _messtext;
                             return msg;
                         }
                     }

@@ -11,7 +11,7 @@ namespace HL7MSG
         /// Turns the body buffer[start..end] (end is the last byte of the body) into a message.
         /// A body that starts with '&lt;' is XML V2 (UTF-8); any other is HL7 text. A body that
         /// does not parse throws ReadMessageException with what was read of the message, or null
-        /// when not even its MSH was read.
+        /// when not even its MSH was read; it is then answered in HL7, as XMLArrived is false.
         /// </summary>
         static IMessage Wire2Message2(byte[] buffer, int start, int end, out bool XMLArrived, out string msgStr)
         {
@@ -33,6 +33,7 @@ namespace HL7MSG
             }
             catch (Exception ex)
             {
+                XMLArrived = false;
                 if (msg != null && msg.ReadFirstSegm() != "MSH")
                 {
                     msg = null;

@@ -138,6 +138,12 @@ namespace HL7MSG.Tests
                 Assert.StartsWith("<ACK", ackText);
                 Assert.Equal("AA", Msa(ack, 1));
                 Assert.Equal("MSG00001", Msa(ack, 2));
+
+                // XML V2 that does not parse: AE (in HL7: there is no message type to answer in
+                // XML), and the connection serves the next message.
+                ack = Exchange(conn, "<ADT_A01><MSH><MSH.1>", out ackText);
+                Assert.Equal("AE", Msa(ack, 1));
+                Assert.Equal("AA", Msa(Exchange(conn, Adt, out ackText), 1));
             }
         }
 

@@ -153,6 +153,13 @@ namespace Service.Tests
             Assert.True(WaitFor(() => Directory.GetFiles(Path.Combine(_folder, "out"), "*.hl7").Length == 1));
             Assert.Single(Rows("ADT_PATIENT", "patient_id = '" + id + "'"));
             Assert.Contains("PID|||" + id + "||Doe^John", File.ReadAllText(Directory.GetFiles(Path.Combine(_folder, "out"))[0]));
+
+            // An XML V2 file alike, its own text stored as the row's message_text.
+            file = Path.Combine(_folder, "in", "adt.xml");
+            string xml = Encoding.UTF8.GetString(new XMessage("", ".251", "hl7types.xml", "\r").ConvertMessageBufferToXML(Encoding.UTF8.GetBytes(string.Format(Adt, id + "X"))));
+            File.WriteAllText(file, xml);
+            Assert.True(WaitFor(() => !File.Exists(file)));
+            Assert.Equal(xml, Rows("ADT_PATIENT", "patient_id = '" + id + "X'")[0]["message_text"]);
         }
 
         /// <summary>
