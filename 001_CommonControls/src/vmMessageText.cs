@@ -298,7 +298,7 @@ namespace CommonControls
             else
             {
                 //First element of ss is the segment
-                for (int j = 0; j < ss.Length - 1; j++)
+                for (int j = 0; j < ss.Length; j++)
                 {
                     // A caret right after a field counts as that field. On "PID|1|X|Y", caret 3
                     // gives 0 and caret 4 gives 1.

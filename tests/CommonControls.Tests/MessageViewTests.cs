@@ -88,6 +88,11 @@ namespace CommonControls.Tests
             Assert.Equal("5. PatientName (XPN)", msgTree.SelectedNode.Text);
             Assert.Equal("ROE^JOHN^A", msgTree.SelectedNode.ToolTipText);
             Assert.Equal("5. PatientName (XPN)", evTree.SelectedNode.Text);
+
+            // The last field of a segment as well.
+            text.SelectionStart = text.Text.LastIndexOf("|M") + 2;
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(text, new object[] { EventArgs.Empty });
+            Assert.Equal("8. AdministrativeSex (IS)", msgTree.SelectedNode.Text);
         }
 
         [Fact]
