@@ -873,6 +873,13 @@ namespace HL7Receiver
                     ResetOneSettingValue("XMLParamV2", this.chbXMLParamV2.Checked ? "true" : "false");
                     //Send ACK
                     ResetOneSettingValue("SendAcknowledge", this.chbSendACK.Checked ? "true" : "false");
+                    // The listener asks a remote application's own SendAck first, so the box sets
+                    // theirs too
+                    RemoteApplicationsConfigurationHandler remoteApplications = config.Sections["RemoteApplications"] as RemoteApplicationsConfigurationHandler;
+                    for (int i = 0; remoteApplications != null && i < remoteApplications.RemoteApplications.Count; i++)
+                    {
+                        remoteApplications.RemoteApplications[i].SendAcknowledge = this.chbSendACK.Checked;
+                    }
                     //Getting Sending Facility from input message
                     ResetOneSettingValue("GetSendingFromIncomingMessage", this.chbGetSendingFromIncomingMessage.Checked ? "true" : "false");
                     //Log file

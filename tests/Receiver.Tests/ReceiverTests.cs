@@ -123,6 +123,14 @@ namespace Receiver.Tests
                 return line.Substring(2).Trim();
             }
 
+            /// <summary>Stop from the menu, then a user's pause: the stopped listener's thread
+            /// ends in its own time, and a Start before that loses the new listener too.</summary>
+            public void Stop()
+            {
+                Do("click startToolStripMenuItem");
+                Thread.Sleep(1000);
+            }
+
             public void Dispose()
             {
                 if (!p.HasExited)
@@ -221,7 +229,7 @@ namespace Receiver.Tests
             using (Receiver r = new Receiver(f))
             {
                 Assert.Equal("AA", Field(Send(port, Adt), 1, 1));
-                r.Do("click startToolStripMenuItem");
+                r.Stop();
                 Assert.Equal("Start", r.Do("get startToolStripMenuItem"));
                 r.Do("set txtListenerPort " + port2);
                 r.Do("click startToolStripMenuItem");
@@ -253,23 +261,27 @@ namespace Receiver.Tests
         [Fact]
         public void AckSettingsAreFollowed()
         {
-            // R5: the sender is not one of the config's remote applications, so the window's
-            // Send ACK setting decides.
+            // R5: the window's Send ACK setting decides, for the config's remote application
+            // (the service's sender) as for any other sender.
             int port = FreePort();
             string msg = Adt.Replace("HL7Sender|Sender|HL7Receiver|Receiver", "OTHER|OFAC|HL7Receiver|RFAC");
             string alt = Path.Combine(Temp(), "alt.hl7");
             File.WriteAllText(alt, "MSH|^~\\&|ALT|AFAC|X|Y|20240101||ACK^A01|A1|P|2.5.1\rMSA|AA|MSG00001\r");
-            using (Receiver r = new Receiver(Folder("ListenerPort", port.ToString(), "SendAcknowledge", "false")))
+            using (Receiver r = new Receiver(Folder("ListenerPort", port.ToString())))
             {
-                Assert.Null(Send(port, msg, 3000));
+                r.Stop();
+                r.Do("check chbSendACK false");
                 r.Do("click startToolStripMenuItem");
+                Assert.Null(Send(port, Adt, 3000));
+                Assert.Null(Send(port, msg, 3000));
+                r.Stop();
                 r.Do("check chbSendACK true");
                 r.Do("check chbGetSendingFromIncomingMessage true");
                 r.Do("click startToolStripMenuItem");
                 string ack = Send(port, msg);
                 Assert.Equal("RFAC", Field(ack, 0, 3));
                 Assert.Equal("OTHER", Field(ack, 0, 4));
-                r.Do("click startToolStripMenuItem");
+                r.Stop();
                 r.Do("check chbSendNonACKResponse true");
                 r.Do("call LoadAltRespMess " + alt);
                 r.Do("click startToolStripMenuItem");
