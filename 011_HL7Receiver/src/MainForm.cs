@@ -119,6 +119,8 @@ namespace HL7Receiver
         /// </summary>
         private void MainForm_Load(object sender, EventArgs e)
         {
+            // Once, as on Windows: Mono raises Load again whenever ShowInTaskbar recreates the window
+            Load -= MainForm_Load;
             //load message editor
             messageEditor.SetViewMode(MessageViewType.XML);
             // logs
@@ -526,11 +528,12 @@ namespace HL7Receiver
             _notifyicon.Visible = true;
             // Remember the current form state
             _currentState = WindowState;
+            // Together with the visible tray icon, this removes the window from the taskbar until
+            // IconClick restores it. It comes first: under Mono it recreates the window, which
+            // would no longer read Minimized.
+            ShowInTaskbar = false;
             // hide form
             WindowState = FormWindowState.Minimized;
-            // Together with the visible tray icon, this removes the window from the taskbar until
-            // IconClick restores it.
-            ShowInTaskbar = false;
         }
 
         /// <summary>

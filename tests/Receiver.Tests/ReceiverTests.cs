@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -316,19 +317,37 @@ namespace Receiver.Tests
         public void TrayAboutAndRegisterAreReachable()
         {
             // R8, with the message of a licence that is about to expire, which keeps Register in
-            // the Help menu.
-            using (Receiver r = new Receiver(Folder("ListenerPort", FreePort().ToString()), "Your license will expire in 5 days"))
+            // the Help menu. A window manager (openbox) reports the minimised state back, as
+            // Windows does.
+            Process wm = Process.Start(new ProcessStartInfo("openbox") { UseShellExecute = false });
+            try
             {
-                // Xvfb has no window manager, so the minimised state itself is not reported back.
-                r.Do("click minimizeToTrayToolStripMenuItem");
-                Assert.Equal("False True", r.Do("get ShowInTaskbar") + " " + r.Do("get _notifyicon.Visible"));
-                r.Do("click aboutHL7SenderToolStripMenuItem");
-                Assert.Contains("About", r.Do("forms"));
-                r.Do("close About");
-                r.Do("click registerToolStripMenuItem");
-                Assert.Contains("Register", r.Do("forms"));
-                r.Do("close Register");
-                Assert.Equal("True", r.Do("get registerToolStripMenuItem.Available"));
+                using (Receiver r = new Receiver(Folder("ListenerPort", FreePort().ToString()), "Your license will expire in 5 days"))
+                {
+                    for (int i = 0; i < 50 && !r.Do("get txtLog").Contains("listener started"); i++)
+                        Thread.Sleep(200);
+                    r.Do("click minimizeToTrayToolStripMenuItem");
+                    // The window manager's answer.
+                    Thread.Sleep(1000);
+                    Assert.Equal("False True Minimized", r.Do("get ShowInTaskbar") + " " + r.Do("get _notifyicon.Visible") + " " + r.Do("get WindowState"));
+                    // The tray icon's double-click.
+                    r.Do("call IconClick");
+                    Assert.Equal("True False Normal", r.Do("get ShowInTaskbar") + " " + r.Do("get _notifyicon.Visible") + " " + r.Do("get WindowState"));
+                    // The listener was started once, as on Windows.
+                    Thread.Sleep(1500);
+                    Assert.Single(Regex.Matches(r.Do("get txtLog"), "Inbound thread started"));
+                    r.Do("click aboutHL7SenderToolStripMenuItem");
+                    Assert.Contains("About", r.Do("forms"));
+                    r.Do("close About");
+                    r.Do("click registerToolStripMenuItem");
+                    Assert.Contains("Register", r.Do("forms"));
+                    r.Do("close Register");
+                    Assert.Equal("True", r.Do("get registerToolStripMenuItem.Available"));
+                }
+            }
+            finally
+            {
+                wm.Kill();
             }
         }
     }
