@@ -563,8 +563,12 @@ namespace HL7ServiceConfiguration
         private void MinimizeToTray()
         {
             _notifyicon.Visible = true;
-            WindowState = FormWindowState.Minimized;
+            // First: under Mono it recreates the window, which would no longer read Minimized;
+            // there a window minimised already (its minimise box) is recreated as not minimised.
+            if (ShowInTaskbar && Type.GetType("Mono.Runtime") != null)
+                WindowState = FormWindowState.Normal;
             ShowInTaskbar = false;
+            WindowState = FormWindowState.Minimized;
         }
 
         /// <summary>

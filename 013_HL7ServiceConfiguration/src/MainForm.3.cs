@@ -412,6 +412,8 @@ namespace HL7ServiceConfiguration
                     if (newApp)
                     {
                         remAppl = new RemoteApplicationElement();
+                        // The current format, so that the upgrade at the next start keeps its flags.
+                        remAppl.Version = "2.3";
                     }
                     else
                     {
@@ -458,7 +460,9 @@ namespace HL7ServiceConfiguration
                     {
                         lblCurrentRemAppName.Text = remAppl.RemoteApplicationName;
                         btnSaveRemoteApplication.Text = "Update application";
-                        if (selectedAppIdx != -1)
+                        // With a single destination LoadRemoteApplications has already selected
+                        // and loaded the one row; with several, rows follow the collection.
+                        if (selectedAppIdx != -1 && chbMultipleDestinations.Checked)
                         {
                             // Reselecting the row raises SelectionChanged, which reloads this
                             // element into the fields and reattaches the change handlers.
@@ -614,14 +618,14 @@ namespace HL7ServiceConfiguration
         {
             if (dgwRemoteApplicationsList.SelectedRows != null && dgwRemoteApplicationsList.SelectedRows.Count > 0)
             {
-                // The grid row index is used directly as the collection index, so the grid must
-                // list applications in collection order.
-                int SelectedRemAppIdx = dgwRemoteApplicationsList.SelectedRows[0].Index;
+                // The row's own application: in single-destination mode the grid lists only the
+                // default one, so the row index is not the collection index.
+                RemoteApplicationElement SelectedRemApp = (RemoteApplicationElement)dgwRemoteApplicationsList.SelectedRows[0].DataBoundItem;
                 // Pending edits to the previous entry are offered for saving before the new
                 // selection overwrites the fields.
                 CheckRemoteApplicationChanged();
                 ResetRemoteApplicationControls();
-                LoadRemoteApplicationData(RemoteApplicationsConfigurationSection.RemoteApplications[SelectedRemAppIdx]);
+                LoadRemoteApplicationData(SelectedRemApp);
             }
         }
 

@@ -553,7 +553,7 @@ namespace HL7ServiceConfiguration
                         break;
                     case "SQLite":
                         // The default SQLite file is DicomServer.db in the startup folder.
-                        txtConnectionString.Text = @"Data Source=" + Application.StartupPath + @"\DicomServer.db; Version=3;";
+                        txtConnectionString.Text = @"Data Source=" + Path.Combine(Application.StartupPath, "DicomServer.db") + "; Version=3;";
                         break;
                 }
             this.CheckQueueTable(false);

@@ -708,6 +708,8 @@ namespace HL7ServiceConfiguration
         #endregion
         void MainForm_Load(object sender, EventArgs e)
         {
+            // Once, as on Windows: Mono raises Load again whenever ShowInTaskbar recreates the window.
+            Load -= MainForm_Load;
             LoadForm();
         }
         /// <summary>
@@ -720,7 +722,8 @@ namespace HL7ServiceConfiguration
             this.dgwRemoteApplicationsList.AutoGenerateColumns = false;
             if (Minim)
             {
-                MinimizeToTray();
+                // Once the window is shown: under Mono a window not yet mapped does not minimise.
+                BeginInvoke(new MethodInvoker(MinimizeToTray));
             }
 
             try

@@ -34,7 +34,7 @@ namespace HL7ServiceConfiguration
 			// handling runs in a separate process.
 			if (opt.Length >0 &&  opt[0] == "Install")
 			{
-				Process.Start(Application.StartupPath + "\\HL7ServiceConfiguration.exe", "-f");
+				Process.Start(System.IO.Path.Combine(Application.StartupPath, "HL7ServiceConfiguration.exe"), "-f");
 				return;
 			}
 

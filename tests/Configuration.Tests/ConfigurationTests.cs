@@ -23,8 +23,10 @@ namespace Configuration.Tests
             string bin = AppDomain.CurrentDomain.BaseDirectory;
             string folder = Path.Combine(Path.GetTempPath(), "cfg-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            foreach (string f in Directory.GetFiles(Path.Combine(bin, "..", "..", "..", "..", "out")))
-                File.Copy(f, Path.Combine(folder, Path.GetFileName(f)));
+            string outDir = Path.Combine(bin, "..", "..", "..", "..", "out");
+            Directory.CreateDirectory(Path.Combine(folder, "MSSQLScripts"));
+            foreach (string f in Directory.GetFiles(outDir).Concat(Directory.GetFiles(Path.Combine(outDir, "MSSQLScripts"))))
+                File.Copy(f, Path.Combine(folder, f.Substring(outDir.Length + 1)));
             foreach (string f in Directory.GetFiles(bin, "*.dll").Concat(Directory.GetFiles(bin, "*.exe")))
                 if (!File.Exists(Path.Combine(folder, Path.GetFileName(f))))
                     File.Copy(f, Path.Combine(folder, Path.GetFileName(f)));
@@ -65,18 +67,25 @@ namespace Configuration.Tests
             return c == null ? null : c.ProviderName + "|" + c.ConnectionString;
         }
 
-        // -f: the built-in SQLite database is selected and saved for every program, DicomServer.ini
-        // is written, and the DICOM server's install batch file is run.
+        // -f: the DICOM server's install batch file (the shipped stand-in) is run, the built-in
+        // SQLite database is selected and saved for every program, DicomServer.ini is written.
         static void C0()
         {
-            File.WriteAllText(Folder("installService.bat"), "DicomServer.exe -install");
+            // Install: the program starts itself again from its folder with -f, whose first step
+            // runs that batch file; the child is ended here, at its licence check.
+            string bat = Folder("installService.bat"), server = Application.StartupPath + "\\DicomServer.exe";
+            typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "Install" } });
+            for (int i = 0; i < 100 && !File.ReadAllText(bat).Contains(server); i++)
+                System.Threading.Thread.Sleep(200);
+            Process.Start("pkill", "-f \"" + Folder("HL7ServiceConfiguration.exe") + "\"").WaitForExit();
+            Assert.Contains(server, File.ReadAllText(bat));
+
             MainForm f = Open(true);
             Assert.True(Get<RadioButton>(f, "rbSQLite").Checked);
-            string cs = "SQLite|Data Source=" + Application.StartupPath + "\\DicomServer.db; Version=3;";
+            string cs = "SQLite|Data Source=" + Folder("DicomServer.db") + "; Version=3;";
             Assert.Equal(cs, Connection("HL7Service.exe.config"));
             Assert.Equal(cs, Connection("DICOMMapper.exe.config"));
             Assert.Equal(new[] { "[DB]", "" }, File.ReadAllLines(Folder("DicomServer.ini")));
-            Assert.Contains(Application.StartupPath + "\\DicomServer.exe", File.ReadAllText(Folder("installService.bat")));
         }
 
         static void C1()
@@ -111,9 +120,13 @@ namespace Configuration.Tests
             Get<TextBox>(f, "txtOneRemoteApplicationFacility").Text = "RAD";
             Get<TextBox>(f, "txtOneRemoteApplicationHost").Text = "127.0.0.1";
             Get<TextBox>(f, "txtOneRemoteApplicationPort").Text = "2575";
+            Get<CheckBox>(f, "chbOneRemoteApplicationSendAck").Checked = false;
             Call(f, "btnSaveRemoteApplication_Click", null, EventArgs.Empty);
             Assert.Equal(count + 1, grid.Rows.Count);
             Assert.Equal("2575", RemoteApps().Single(a => a.RemoteApplicationName == "PACS").RemoteApplicationPort);
+            // Its own flags are kept at the next start, which upgrades older entries.
+            Open(false);
+            Assert.False(RemoteApps().Single(a => a.RemoteApplicationName == "PACS").SendAcknowledge);
             grid.Rows[count].Selected = true;
             Get<TextBox>(f, "txtOneRemoteApplicationPort").Text = "2576";
             Call(f, "btnSaveRemoteApplication_Click", null, EventArgs.Empty);
@@ -124,6 +137,21 @@ namespace Configuration.Tests
             Call(f, "dgwRemoteApplicationsList_CellContentClick", null, new DataGridViewCellEventArgs(0, count));
             Assert.Equal(count, RemoteApps().Count);
             Assert.NotNull(Setting("ListenerPort"));
+
+            // Single destination: the grid lists the default application alone, and the editor
+            // loads and updates that one.
+            Call(f, "ClearRemoteApplicationData");
+            Get<TextBox>(f, "txtOneRemoteApplicationName").Text = "PACS1";
+            Get<TextBox>(f, "txtOneRemoteApplicationFacility").Text = "RAD";
+            Get<TextBox>(f, "txtOneRemoteApplicationHost").Text = "127.0.0.1";
+            Get<TextBox>(f, "txtOneRemoteApplicationPort").Text = "2575";
+            Get<CheckBox>(f, "chbIsApplicationDefault").Checked = true;
+            Call(f, "btnSaveRemoteApplication_Click", null, EventArgs.Empty);
+            Get<CheckBox>(f, "chbMultipleDestinations").Checked = false;
+            Assert.Equal("PACS1", Get<TextBox>(f, "txtOneRemoteApplicationName").Text);
+            Get<TextBox>(f, "txtOneRemoteApplicationPort").Text = "2577";
+            Call(f, "btnSaveRemoteApplication_Click", null, EventArgs.Empty);
+            Assert.Equal("2577", RemoteApps().Single(a => a.RemoteApplicationName == "PACS1").RemoteApplicationPort);
         }
 
         static System.Collections.Generic.List<HL7MSG.RemoteApplicationElement> RemoteApps()
@@ -161,6 +189,21 @@ namespace Configuration.Tests
             Assert.Equal("mysql|" + cs, Connection("DICOMMapper.exe.config"));
             Assert.Contains("ConnectionString=\"Provider=MSDASQL;Database=hl7test;Server=127.0.0.1;UID=hl7test;PWD=hl7test\"", File.ReadAllText(Folder("DicomServer.ini")));
             Assert.NotNull(Setting("ListenerPort"));
+
+            // Back to SQLite: its template is the folder's built-in database.
+            Get<RadioButton>(f, "rbSQLite").Checked = true;
+            Call(f, "rbSQLite_Click", null, EventArgs.Empty);
+            Call(f, "SaveConfigClick");
+            Assert.Equal("SQLite|Data Source=" + Folder("DicomServer.db") + "; Version=3;", Connection("HL7Service.exe.config"));
+            Assert.Equal(new[] { "[DB]", "" }, File.ReadAllLines(Folder("DicomServer.ini")));
+
+            // MSSQL without the built-in catalog: the shipped install scripts get the server's
+            // name and are run (no SQL Server here, nor cmd, which runs them).
+            Get<RadioButton>(f, "rbMSSQL").Checked = true;
+            Get<TextBox>(f, "txtConnectionString").Text = "Data Source=127.0.0.1,1;User ID=sa;Password=x;Connect Timeout=1";
+            Call(f, "btnBuiltIn_Click", null, EventArgs.Empty);
+            string install = File.ReadAllText(Folder(Path.Combine("MSSQLScripts", "installDB.bat")));
+            Assert.Contains("sqlcmd -S 127.0.0.1,1 -E -i \"" + Application.StartupPath + "\\MSSQLScripts\\RZ_DICOM_HL7_CreateDB_Script.sql\"", install);
         }
 
         static void C4()
@@ -252,17 +295,38 @@ namespace Configuration.Tests
             Assert.Contains(grid.Rows.Cast<DataGridViewRow>(), r => Convert.ToString(r.Cells[3].Value) == "C7 entry from the service's logger");
         }
 
-        // The tray icon takes the window; About and Register open from the Help menu.
+        // Started in the tray (-m), opened from the tray's Open, minimised and opened again; a
+        // window manager (openbox) reports the minimised state back, as Windows does. About and
+        // Register open from the Help menu.
         static void C8()
         {
-            MainForm f = Open(false);
-            Call(f, "MinimizeToTray");
-            Assert.True(Get<NotifyIcon>(f, "_notifyicon").Visible);
-            Assert.False(f.ShowInTaskbar);
-            Get<ToolStripMenuItem>(f, "aboutHL7SenderToolStripMenuItem").PerformClick();
-            Assert.StartsWith("About", Boxes.Last());
-            Get<ToolStripMenuItem>(f, "registerToolStripMenuItem").PerformClick();
-            Assert.StartsWith("Register", Boxes.Last());
+            // Its output its own, so that a job that hangs and is killed does not keep the test's.
+            Process wm = Process.Start(new ProcessStartInfo("openbox") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            try
+            {
+                MainForm f = new MainForm(false, "") { Minim = true };
+                f.Show();
+                for (int i = 0; i < 2; i++)
+                {
+                    // The window manager's answer.
+                    for (int w = 0; w < 5 || w < 50 && f.WindowState != FormWindowState.Minimized; w++)
+                        Pump();
+                    Assert.Equal("Minimized False True", f.WindowState + " " + f.ShowInTaskbar + " " + Get<NotifyIcon>(f, "_notifyicon").Visible);
+                    Call(f, "TrayMenuClicked", new ToolStripItemClickedEventArgs(Get<ToolStripMenuItem>(f, "toolStripMenuItemOpen")));
+                    Pump();
+                    Assert.Equal("Normal True False", f.WindowState + " " + f.ShowInTaskbar + " " + Get<NotifyIcon>(f, "_notifyicon").Visible);
+                    // The window's minimise box.
+                    f.WindowState = FormWindowState.Minimized;
+                }
+                Get<ToolStripMenuItem>(f, "aboutHL7SenderToolStripMenuItem").PerformClick();
+                Assert.StartsWith("About", Boxes.Last());
+                Get<ToolStripMenuItem>(f, "registerToolStripMenuItem").PerformClick();
+                Assert.StartsWith("Register", Boxes.Last());
+            }
+            finally
+            {
+                wm.Kill();
+            }
         }
     }
 }
