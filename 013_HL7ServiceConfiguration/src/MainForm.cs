@@ -722,8 +722,11 @@ namespace HL7ServiceConfiguration
             this.dgwRemoteApplicationsList.AutoGenerateColumns = false;
             if (Minim)
             {
-                // Once the window is shown: under Mono a window not yet mapped does not minimise.
-                BeginInvoke(new MethodInvoker(MinimizeToTray));
+                // Under Mono a window not yet shown does not minimise: there, once it is shown.
+                if (Type.GetType("Mono.Runtime") != null)
+                    BeginInvoke(new MethodInvoker(MinimizeToTray));
+                else
+                    MinimizeToTray();
             }
 
             try
