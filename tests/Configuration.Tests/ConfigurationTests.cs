@@ -115,11 +115,16 @@ namespace Configuration.Tests
             Get<CheckBox>(f, "chbMultipleDestinations").Checked = true;
             DataGridView grid = Get<DataGridView>(f, "dgwRemoteApplicationsList");
             int count = grid.Rows.Count, def = RemoteApps().FindIndex(a => a.IsDefault);
-            Call(f, "ClearRemoteApplicationData");
-            Get<TextBox>(f, "txtOneRemoteApplicationName").Text = "PACS";
-            Get<TextBox>(f, "txtOneRemoteApplicationFacility").Text = "RAD";
-            Get<TextBox>(f, "txtOneRemoteApplicationHost").Text = "127.0.0.1";
-            Get<TextBox>(f, "txtOneRemoteApplicationPort").Text = "2575";
+            // A new application typed into the editor.
+            void TypeNew(string name)
+            {
+                Call(f, "ClearRemoteApplicationData");
+                Get<TextBox>(f, "txtOneRemoteApplicationName").Text = name;
+                Get<TextBox>(f, "txtOneRemoteApplicationFacility").Text = "RAD";
+                Get<TextBox>(f, "txtOneRemoteApplicationHost").Text = "127.0.0.1";
+                Get<TextBox>(f, "txtOneRemoteApplicationPort").Text = "2575";
+            }
+            TypeNew("PACS");
             Get<CheckBox>(f, "chbOneRemoteApplicationSendAck").Checked = false;
             Call(f, "btnSaveRemoteApplication_Click", null, EventArgs.Empty);
             Assert.Equal(count + 1, grid.Rows.Count);
@@ -140,11 +145,7 @@ namespace Configuration.Tests
 
             // Single destination: the grid lists the default application alone, and the editor
             // loads and updates that one.
-            Call(f, "ClearRemoteApplicationData");
-            Get<TextBox>(f, "txtOneRemoteApplicationName").Text = "PACS1";
-            Get<TextBox>(f, "txtOneRemoteApplicationFacility").Text = "RAD";
-            Get<TextBox>(f, "txtOneRemoteApplicationHost").Text = "127.0.0.1";
-            Get<TextBox>(f, "txtOneRemoteApplicationPort").Text = "2575";
+            TypeNew("PACS1");
             Get<CheckBox>(f, "chbIsApplicationDefault").Checked = true;
             Call(f, "btnSaveRemoteApplication_Click", null, EventArgs.Empty);
             Get<CheckBox>(f, "chbMultipleDestinations").Checked = false;
