@@ -480,7 +480,8 @@ namespace HL7ServiceConfiguration
                     if( config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ConnectionString == null ||
                         config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ConnectionString != txtConnectionString.Text )
                     {
-                        SaveConnStringForAll(false);
+                        if( !SaveConnStringForAll(false) )
+                            return;
                         DAL.DBService.LoadCurrentDBService(txtConnectionString.Text, GetProviderName(), true); 
 
                     }

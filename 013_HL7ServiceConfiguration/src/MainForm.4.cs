@@ -243,10 +243,9 @@ namespace HL7ServiceConfiguration
                 if (!this.rbSQLite.Checked)
                     builder = new SqlConnectionStringBuilder(txtConnectionString.Text);
 
-                // The branch follows the provider stored in the loaded config, not the radio
-                // buttons. SaveConnStringForAll therefore saves the config before calling this
-                // method.
-                if (config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ProviderName == "System.Data.SqlClient")
+                // The branch follows the radio buttons, as the builder and the connection string
+                // text do; SaveConnStringForAll has saved that provider before calling this method.
+                if (this.GetProviderName() == "System.Data.SqlClient")
                 {
                     // SQL Server is rewritten as an OLE DB string. For example, "Data
                     // Source=.\sqlexpress;Initial Catalog=X;integrated security=SSPI" becomes
@@ -256,14 +255,14 @@ namespace HL7ServiceConfiguration
                     linesToWrite[1] = "ConnectionString=\"Provider=SQLOLEDB.1;Initial Catalog=" + builder.InitialCatalog + ";Data Source=" + builder.DataSource + (builder.IntegratedSecurity ? ";Integrated Security=SSPI;" : ";Uid=" + builder.UserID + ";Pwd=" + builder.Password + ";TrustServerCertificate=" + builder.TrustServerCertificate.ToString() + ";Encrypt=" + builder.Encrypt.ToString() + ";Connection Timeout=" + builder.ConnectTimeout.ToString()) + "\"";
                 }
                 else
-                    if (config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ProviderName == "mysql")
+                    if (this.GetProviderName() == "mysql")
                     {
                         // A MySQL server named exactly "localhost" is reached through the DSN
                         // "mysql". Any other host is passed as Server.
                         linesToWrite[1] = "ConnectionString=\"Provider=MSDASQL;Database=" + builder.InitialCatalog + (builder.DataSource == "localhost" ? ";DSN=mysql" : ";Server=" + builder.DataSource) + ";UID=" + builder.UserID + ";PWD=" + builder.Password + "\"";
                     }
                     else
-                        if (config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ProviderName == "SQLite")
+                        if (this.GetProviderName() == "SQLite")
                         {
                             // Only the built-in SQLite database is accepted. For any other SQLite
                             // file nothing is written, so the existing DicomServer.ini stays as it
@@ -282,7 +281,7 @@ namespace HL7ServiceConfiguration
         }
         #endregion
 
-        private void SaveConnStringForAll(bool installDICOMServer)
+        private bool SaveConnStringForAll(bool installDICOMServer)
         {
             if (!this.rbSQLite.Checked)
             {
@@ -290,22 +289,31 @@ namespace HL7ServiceConfiguration
             }
             if (config != null)
             {
+                ConnectionStringSettings loaded = config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"];
+                string loadedString = loaded?.ConnectionString, loadedProvider = loaded?.ProviderName;
                 try
                 {
                      
-                    // Any failure saving this tool's own config is ignored. The INI and the other
-                    // tools' configs are still updated afterwards.
+                    // A failure saving this tool's own config is shown, and the INI and the other
+                    // tools' configs are then left as they were.
                     config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ConnectionString = txtConnectionString.Text;
                     config.ConnectionStrings.ConnectionStrings["HL7ConnectionString"].ProviderName = this.GetProviderName();
                     config.Save(System.Configuration.ConfigurationSaveMode.Full);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    // The loaded values are put back, so that the next save tries the new ones again.
+                    if (loaded != null)
+                    {
+                        loaded.ConnectionString = loadedString;
+                        loaded.ProviderName = loadedProvider;
+                    }
+                    MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return false;
                 }
             }
 
-            // This runs after config.Save so the provider just chosen is the one read by
-            // BuildDICOMServerConnectionString.
+            // This runs after config.Save, so the INI follows only a saved provider.
             this.BuildDICOMServerConnectionString();
             // The server is installed only when the menu text reports it as not installed, so an
             // existing install is not repeated.
@@ -317,7 +325,7 @@ namespace HL7ServiceConfiguration
             this.SetConnectionStringInConfig("\\HL7Mapper.exe");
             this.SetConnectionStringInConfig("\\WorklistManager.exe");
             this.SetConnectionStringInConfig("\\DICOMMapper.exe");
-
+            return true;
         }
 
         private void SetConnectionStringInConfig(string EXEName)

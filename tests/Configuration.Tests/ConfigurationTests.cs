@@ -185,6 +185,15 @@ namespace Configuration.Tests
             Get<TextBox>(f, "txtQueueTableName").Text = "HL7_QUEUE_C3";
             Call(f, "btnCheckConnection_Click", null, EventArgs.Empty);
             Assert.Equal("Connection string is valid!", Boxes.Last());
+            // Its own config cannot be written: shown as an error, the other configs left alone.
+            string own = Folder("HL7Service.exe.config");
+            File.Move(own, own + ".bak");
+            Directory.CreateDirectory(own);
+            Call(f, "SaveConfigClick");
+            Directory.Delete(own);
+            File.Move(own + ".bak", own);
+            Assert.Contains("HL7Service.exe.config", Boxes.Last());
+            Assert.StartsWith("SQLite|", Connection("DICOMMapper.exe.config"));
             Call(f, "SaveConfigClick");
             Assert.Equal("mysql|" + cs, Connection("HL7Service.exe.config"));
             Assert.Equal("mysql|" + cs, Connection("DICOMMapper.exe.config"));
@@ -194,6 +203,9 @@ namespace Configuration.Tests
             // Back to SQLite: its template is the folder's built-in database.
             Get<RadioButton>(f, "rbSQLite").Checked = true;
             Call(f, "rbSQLite_Click", null, EventArgs.Empty);
+            // The DICOM server installed before the choice is saved: its INI follows the choice.
+            Call(f, "btnInstallDICOMServer_Click", null, EventArgs.Empty);
+            Assert.Equal(new[] { "[DB]", "" }, File.ReadAllLines(Folder("DicomServer.ini")));
             Call(f, "SaveConfigClick");
             Assert.Equal("SQLite|Data Source=" + Folder("DicomServer.db") + "; Version=3;", Connection("HL7Service.exe.config"));
             Assert.Equal(new[] { "[DB]", "" }, File.ReadAllLines(Folder("DicomServer.ini")));
