@@ -1,2 +1,2 @@
-REM Creates the built-in MSSQL database RZ_DICOM_HL7; the configuration program fills in its server name below before running this file.
+REM Creates the built-in MSSQL database RZ_DICOM_HL7; the configuration program runs a copy of this file with its server name filled in below.
 sqlcmd -S [ServerName] -E -i "RZ_DICOM_HL7_CreateDB_Script.sql"

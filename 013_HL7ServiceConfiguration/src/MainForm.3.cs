@@ -688,12 +688,15 @@ namespace HL7ServiceConfiguration
             // named.
             sb.InitialCatalog = "RZ_DICOM_HL7";
             System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection(sb.ConnectionString);
+            bool opened = false;
             try
             {
                 conn.Open();
                 txtConnectionString.Text = sb.ConnectionString;
                 conn.Close();
-                SaveConnStringForAll(true);
+                opened = true;
+                if (!SaveConnStringForAll(true))
+                    return false;
                 DAL.DBService.LoadCurrentDBService(txtConnectionString.Text, GetProviderName(), true);
                 // When called during load, the connection change is not shown as unsaved, because
                 // SaveConnStringForAll has already stored it.
@@ -704,8 +707,14 @@ namespace HL7ServiceConfiguration
                 }
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The catalog exists: a failure after opening it is shown, not installed over.
+                if (opened)
+                {
+                    MessageBox.Show(ex.Message);
+                    return false;
+                }
                 // The server name is pasted into the text of a batch file that cmd runs, so names
                 // holding cmd metacharacters or line breaks are refused before any file is
                 // written.
@@ -729,10 +738,11 @@ namespace HL7ServiceConfiguration
                 }
                 try
                 {
-                    // The batch file is rewritten in place, so the server name substituted here
-                    // stays in it for later runs.
-                    File.WriteAllText(orbat, txt);
-                    string cmdArg = string.Format("/k \"{0}\"", orbat);
+                    // The filled-in text goes into a file of its own, so installDB.bat keeps its
+                    // placeholder for a later run against another server.
+                    string runbat = Application.StartupPath + @"\MSSQLScripts\installDB_run.bat";
+                    File.WriteAllText(runbat, txt);
+                    string cmdArg = string.Format("/k \"{0}\"", runbat);
                     // "/k" keeps the console open after the script ends, so WaitForExit blocks
                     // until the user closes that window.
                     Process process = System.Diagnostics.Process.Start("cmd", cmdArg);
@@ -751,7 +761,8 @@ namespace HL7ServiceConfiguration
             }
             // Reached only through the install path; a successful first connection has already
             // returned true.
-            SaveConnStringForAll(true);
+            if (!SaveConnStringForAll(true))
+                return false;
             try
             {
                 DAL.DBService.LoadCurrentDBService(txtConnectionString.Text, GetProviderName(), true);

@@ -215,8 +215,12 @@ namespace Configuration.Tests
             Get<RadioButton>(f, "rbMSSQL").Checked = true;
             Get<TextBox>(f, "txtConnectionString").Text = "Data Source=127.0.0.1,1;User ID=sa;Password=x;Connect Timeout=1";
             Call(f, "btnBuiltIn_Click", null, EventArgs.Empty);
-            string install = File.ReadAllText(Folder(Path.Combine("MSSQLScripts", "installDB.bat")));
-            Assert.Contains("sqlcmd -S 127.0.0.1,1 -E -i \"" + Application.StartupPath + "\\MSSQLScripts\\RZ_DICOM_HL7_CreateDB_Script.sql\"", install);
+            string install = Folder(Path.Combine("MSSQLScripts", "installDB_run.bat"));
+            Assert.Contains("sqlcmd -S 127.0.0.1,1 -E -i \"" + Application.StartupPath + "\\MSSQLScripts\\RZ_DICOM_HL7_CreateDB_Script.sql\"", File.ReadAllText(install));
+            // Then for another server.
+            Get<TextBox>(f, "txtConnectionString").Text = "Data Source=127.0.0.1,2;User ID=sa;Password=x;Connect Timeout=1";
+            Call(f, "btnBuiltIn_Click", null, EventArgs.Empty);
+            Assert.Contains("sqlcmd -S 127.0.0.1,2 -E", File.ReadAllText(install));
         }
 
         static void C4()
