@@ -128,13 +128,17 @@ namespace HL7ServiceConfiguration
                 btnSelectReceivedFolder.Enabled = chbSaveMess.Checked;
 
                 // These handlers are attached after the values are set, so filling the check boxes
-                // while loading does not count as an edit by the user.
-                cbIsIncomingHotFolder.CheckedChanged += new EventHandler( cbIsHotFolder_CheckedChanged );
-                cbIsOutgoingHotFolder.CheckedChanged += new EventHandler( cbIsHotFolder_CheckedChanged );
-                chbMultipleDestinations.CheckedChanged += new EventHandler( cbIsHotFolder_CheckedChanged ); 
-                chbSaveMess.CheckedChanged += new EventHandler( chbSaveMess_CheckedChanged );
+                // while loading does not count as an edit by the user; they are attached once.
+                if( !ChangeHandlersSet )
+                {
+                    cbIsIncomingHotFolder.CheckedChanged += new EventHandler( cbIsHotFolder_CheckedChanged );
+                    cbIsOutgoingHotFolder.CheckedChanged += new EventHandler( cbIsHotFolder_CheckedChanged );
+                    chbMultipleDestinations.CheckedChanged += new EventHandler( cbIsHotFolder_CheckedChanged ); 
+                    chbSaveMess.CheckedChanged += new EventHandler( chbSaveMess_CheckedChanged );
 
-                SetMainDataChangedHandling();
+                    SetMainDataChangedHandling();
+                    ChangeHandlersSet = true;
+                }
 
             }
             else

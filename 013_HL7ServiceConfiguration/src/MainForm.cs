@@ -74,6 +74,7 @@ namespace HL7ServiceConfiguration
         /// </summary>
         public bool Minim = false; // if true then minimize to tray
         private bool FromCBClicked = false;
+        private bool ChangeHandlersSet = false;
 
 
         private int InitLeft = 0;

@@ -124,11 +124,13 @@ namespace HL7ServiceConfiguration
 				return;
 
 			ServiceController myService=null;
+			bool installed = false;
 
 			try
 			{
 				myService = new ServiceController("Storage DICOM Service");
 				ServiceControllerStatus sts = myService.Status;
+				installed = true;
 
 				// When the license request file exists, the service is left untouched.
 				if (!System.IO.File.Exists(Application.StartupPath + "\\dsrsvc_license_request.txt"))
@@ -146,7 +148,9 @@ namespace HL7ServiceConfiguration
 			}
 			catch (Exception)
 			{
-				InstallDICOMServer();
+				// Once Status was read the service is there: only its start is tried again.
+				if (!installed)
+					InstallDICOMServer();
 
 				try
 				{
