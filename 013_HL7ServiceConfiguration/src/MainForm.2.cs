@@ -538,10 +538,10 @@ namespace HL7ServiceConfiguration
             if( openXMLDialog.ShowDialog() == DialogResult.OK )
             {
                 String FName = openXMLDialog.FileName;
-                // A file inside the startup folder is stored as a bare name with its slashes
-                // removed. A file elsewhere keeps its full path.
-                if( openXMLDialog.FileName.Contains( Application.StartupPath ) )
-                    FName = FName.Replace( Application.StartupPath, "" ).Replace( "/", "" ).Replace( "\\", "");
+                // A file directly in the startup folder is stored as a bare name. A file
+                // elsewhere, a subfolder too, keeps its full path.
+                if( Path.GetDirectoryName( FName ) == Application.StartupPath )
+                    FName = Path.GetFileName( FName );
                 txtMapFile.Text = FName;
             }
         }

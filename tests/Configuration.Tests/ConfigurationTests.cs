@@ -236,6 +236,13 @@ namespace Configuration.Tests
             Assert.Equal("true", Setting("XMLV2"));
             Assert.Equal("other_mapping.HL7KIT", Config("DICOMMapper.exe.config").AppSettings.Settings["MappingXMLName"].Value);
             Assert.NotNull(Connection("DICOMMapper.exe.config"));
+
+            // One chosen in a subfolder keeps its path.
+            PickFile = Folder(Path.Combine("maps", "map.HL7KIT"));
+            Directory.CreateDirectory(Folder("maps"));
+            File.Copy(Folder("built_in_mapping.HL7KIT"), PickFile);
+            Call(f, "btnBrowseMappingFile_Click", null, EventArgs.Empty);
+            Assert.Equal(PickFile, Get<TextBox>(f, "txtMappingFile").Text);
         }
 
         // CONFIGURATION keys and DICOM applications in the built-in database; C-ECHO to storescp.

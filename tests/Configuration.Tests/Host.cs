@@ -13,11 +13,12 @@ namespace Configuration.Tests
     /// Application.StartupPath (cut from the command line) is that copy. A job creates the main
     /// window as Program.Main does after a passed licence check. Message boxes are answered Yes and
     /// their texts kept in Boxes; other dialogs (About, Register, the log viewer) are closed and
-    /// their titles kept too; the queue table dialog is run.
+    /// their titles kept too; the queue table dialog is run; a file dialog opens PickFile.
     /// </summary>
     static class Host
     {
         public static List<string> Boxes = new List<string>();
+        public static string PickFile;
         static List<Form> answered = new List<Form>();
         const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
 
@@ -62,7 +63,12 @@ namespace Configuration.Tests
                     continue;
                 }
                 Boxes.Add(f.Text);
-                if (f is QueueTableRepair)
+                if (PickFile != null && f.GetType().Name == "DialogForm" && Get<object>(f, "owner") is FileDialog dialog)
+                {
+                    ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Any).GetValue(dialog)).Text = PickFile;
+                    typeof(FileDialog).GetMethod("OnClickOpenSaveButton", Any).Invoke(dialog, new object[] { null, EventArgs.Empty });
+                }
+                else if (f is QueueTableRepair)
                     f.BeginInvoke(new Action(Get<Button>(f, "btnRun").PerformClick));
                 else
                     f.Close();
