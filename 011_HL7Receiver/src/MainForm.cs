@@ -214,11 +214,11 @@ namespace HL7Receiver
             // The Run EXE value passed on is the derived one, not the raw check box state (see
             // GetIsRunExe).
             bool RunExe = GetIsRunExe();
-            // SelectedItem.ToString() needs a message configuration version to be selected. With
-            // no "msgRules.*" file in the folder this throws.
+            // With no message configuration version selected (no "msgRules.*" file for the stored
+            // one) the stored version is passed, as the listener reads it from config.
             fsProcess.Configuration = new ProcessConfiguration(chbSaveMess.Checked, txtPathToSaveFiles.Text, chbSaveHL7.Checked, chbSaveXML.Checked,
                 RunExe, txtPathToExe.Text, chbHL7Param.Checked, chbXMLParam.Checked, chbSendNonACKResponse.Checked, _altRespMessBuffer, chbSaveXMLV2.Checked, chbXMLParamV2.Checked, 
-                PathToVers, cbMessageConfiguratuionVersions.SelectedItem.ToString(), ConfigurationHandler.GetSegmentSeparator(txtSegmentSeparator.Text.Trim()));
+                PathToVers, Convert.ToString(cbMessageConfiguratuionVersions.SelectedItem ?? config.AppSettings.Settings["MsgConfigVersion"]?.Value), ConfigurationHandler.GetSegmentSeparator(txtSegmentSeparator.Text.Trim()));
             // File logging starts before the listener, so the "listener started" line is also
             // written to the file.
             if (chbSaveLogToFile.Checked)
@@ -1035,9 +1035,9 @@ namespace HL7Receiver
             if (chbSendNonACKResponse.Checked)
             {
                 SetACKTabControls(true);
-                // The editor is initialised with the currently selected version and segment
-                // separator, so it needs a selected version.
-                messageEditor.MessageViewInit(PathToVers, cbMessageConfiguratuionVersions.SelectedItem.ToString(), ConfigurationHandler.GetSegmentSeparator(txtSegmentSeparator.Text.Trim()));
+                // The editor is initialised with the currently selected version (the stored one
+                // when none is selected) and segment separator.
+                messageEditor.MessageViewInit(PathToVers, Convert.ToString(cbMessageConfiguratuionVersions.SelectedItem ?? config.AppSettings.Settings["MsgConfigVersion"]?.Value), ConfigurationHandler.GetSegmentSeparator(txtSegmentSeparator.Text.Trim()));
             }
             else
             {
@@ -1076,7 +1076,7 @@ namespace HL7Receiver
                 messageEditor.Edited = false;
                 // The bytes are decoded as UTF-8 for display. _altRespMessBuffer keeps the raw
                 // bytes, and these bytes are what CreateInboundThread passes as the response.
-                messageEditor.LoadMessage(ASCIIEncoding.UTF8.GetString(_altRespMessBuffer), PathToVers, cbMessageConfiguratuionVersions.SelectedItem.ToString(), ConfigurationHandler.GetSegmentSeparator(txtSegmentSeparator.Text.Trim()), true, false );
+                messageEditor.LoadMessage(ASCIIEncoding.UTF8.GetString(_altRespMessBuffer), PathToVers, Convert.ToString(cbMessageConfiguratuionVersions.SelectedItem ?? config.AppSettings.Settings["MsgConfigVersion"]?.Value), ConfigurationHandler.GetSegmentSeparator(txtSegmentSeparator.Text.Trim()), true, false );
                 txtAltACKFile.Text = FName;
                 toolTips.SetToolTip(txtAltACKFile, FName);
             }

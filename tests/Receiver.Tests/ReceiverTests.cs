@@ -350,5 +350,20 @@ namespace Receiver.Tests
                 wm.Kill();
             }
         }
+
+        [Fact]
+        public void AStoredMessageVersionWithoutItsFilesStillListens()
+        {
+            // R1, R5: no msgRules file for the stored version, so none is selected; the listener
+            // and the override editor still start.
+            int port = FreePort();
+            using (Receiver r = new Receiver(Folder("ListenerPort", port.ToString(), "MsgConfigVersion", ".999")))
+            {
+                Assert.Contains("listener started", r.Title);
+                r.Stop();
+                r.Do("check chbSendNonACKResponse true");
+            }
+        }
+
     }
 }
