@@ -630,19 +630,21 @@ namespace HL7Receiver
             {
                 try
                 {
+                    // A key missing from an older config leaves its control as it is; the rest
+                    // still load.
                     //application name
-                    this.txtListenerApplicationName.Text = config.AppSettings.Settings["ApplicationName"].Value;
+                    this.txtListenerApplicationName.Text = config.AppSettings.Settings["ApplicationName"]?.Value ?? txtListenerApplicationName.Text;
                     //facility
-                    this.txtListenerApplicationFacility.Text = config.AppSettings.Settings["Facility"].Value;
+                    this.txtListenerApplicationFacility.Text = config.AppSettings.Settings["Facility"]?.Value ?? txtListenerApplicationFacility.Text;
                     //host name
                     if (cbNetworkAdapters.Items.Count > 0)
                     {
                         string adapter;
                         // Falls back to the older "HostName" key when the newer key is absent.
-                        // SaveAllConfigValues migrates it.
+                        // SaveAllConfigValues migrates it. With neither key nothing is selected.
                         if (config.AppSettings.Settings["RemoteApplicationHostName"] == null)
                         {
-                            adapter = config.AppSettings.Settings["HostName"].Value;
+                            adapter = config.AppSettings.Settings["HostName"]?.Value;
                         }
                         else
                         {
@@ -671,25 +673,25 @@ namespace HL7Receiver
                         txtSegmentSeparator.Text = "0xD";
                     }
                     //Sending and receiving connection timeout
-                    txtListenerPort.Text = config.AppSettings.Settings["ListenerPort"].Value;
-                    txtMLPEnvelopePrefix.Text = config.AppSettings.Settings["MLPEnvelopePrefix"].Value;
-                    txtMLPEnvelopeSuffix.Text = config.AppSettings.Settings["MLPEnvelopeSuffix"].Value;
-                    txtSendConnectionTimeout.Text = config.AppSettings.Settings["SendConnectionTimeout"].Value;
-                    txtReceiveConnectionTimeout.Text = config.AppSettings.Settings["ReceiveConnectionTimeout"].Value;
+                    txtListenerPort.Text = config.AppSettings.Settings["ListenerPort"]?.Value ?? txtListenerPort.Text;
+                    txtMLPEnvelopePrefix.Text = config.AppSettings.Settings["MLPEnvelopePrefix"]?.Value ?? txtMLPEnvelopePrefix.Text;
+                    txtMLPEnvelopeSuffix.Text = config.AppSettings.Settings["MLPEnvelopeSuffix"]?.Value ?? txtMLPEnvelopeSuffix.Text;
+                    txtSendConnectionTimeout.Text = config.AppSettings.Settings["SendConnectionTimeout"]?.Value ?? txtSendConnectionTimeout.Text;
+                    txtReceiveConnectionTimeout.Text = config.AppSettings.Settings["ReceiveConnectionTimeout"]?.Value ?? txtReceiveConnectionTimeout.Text;
                     //message configuration version
                     if (cbMessageConfiguratuionVersions.Items.Count > 0)
                     {
                         // Only attempted when at least one version file was found.
-                        cbMessageConfiguratuionVersions.SelectedItem = config.AppSettings.Settings["MsgConfigVersion"].Value;
+                        cbMessageConfiguratuionVersions.SelectedItem = config.AppSettings.Settings["MsgConfigVersion"]?.Value;
                     }
                     //Path to save files
-                    this.txtPathToSaveFiles.Text = config.AppSettings.Settings["PathToSaveFiles"].Value;
+                    this.txtPathToSaveFiles.Text = config.AppSettings.Settings["PathToSaveFiles"]?.Value ?? txtPathToSaveFiles.Text;
                     //Save files
-                    this.chbSaveMess.Checked = config.AppSettings.Settings["SaveFiles"].Value == "true";
+                    this.chbSaveMess.Checked = config.AppSettings.Settings["SaveFiles"]?.Value == "true";
                     //Save HL7
-                    this.chbSaveHL7.Checked = config.AppSettings.Settings["SaveHL7"].Value == "true";
+                    this.chbSaveHL7.Checked = config.AppSettings.Settings["SaveHL7"]?.Value == "true";
                     //Save XML
-                    this.chbSaveXML.Checked = config.AppSettings.Settings["SaveXML"].Value == "true";
+                    this.chbSaveXML.Checked = config.AppSettings.Settings["SaveXML"]?.Value == "true";
                     //Save XML  V2
                     if (config.AppSettings.Settings["SaveXMLV2"] != null)
                     {
@@ -700,13 +702,13 @@ namespace HL7Receiver
                         chbSaveXMLV2.Checked = false;
                     }
                     //Path to EXE
-                    this.txtPathToExe.Text = config.AppSettings.Settings["PathToEXE"].Value;
+                    this.txtPathToExe.Text = config.AppSettings.Settings["PathToEXE"]?.Value ?? txtPathToExe.Text;
                     //Run EXE
-                    this.chbRunExe.Checked = config.AppSettings.Settings["RunEXE"].Value == "true";
+                    this.chbRunExe.Checked = config.AppSettings.Settings["RunEXE"]?.Value == "true";
                     //HL7 Parameter
-                    this.chbHL7Param.Checked = config.AppSettings.Settings["HL7Param"].Value == "true";
+                    this.chbHL7Param.Checked = config.AppSettings.Settings["HL7Param"]?.Value == "true";
                     //XML Parameter
-                    this.chbXMLParam.Checked = config.AppSettings.Settings["XMLParam"].Value == "true";
+                    this.chbXMLParam.Checked = config.AppSettings.Settings["XMLParam"]?.Value == "true";
                     //XML parameter V2
                     if (config.AppSettings.Settings["XMLParamV2"] != null)
                     {
@@ -717,11 +719,11 @@ namespace HL7Receiver
                         chbXMLParamV2.Checked = false;
                     }
                     //Send ACK
-                    this.chbSendACK.Checked = config.AppSettings.Settings["SendAcknowledge"].Value == "true";
+                    this.chbSendACK.Checked = config.AppSettings.Settings["SendAcknowledge"]?.Value == "true";
                     //Log file
-                    this.txtLogFilePath.Text = config.AppSettings.Settings["LogFile"].Value;
+                    this.txtLogFilePath.Text = config.AppSettings.Settings["LogFile"]?.Value ?? txtLogFilePath.Text;
                     //Save log to file
-                    this.chbSaveLogToFile.Checked = config.AppSettings.Settings["SaveLogToFile"].Value == "true";
+                    this.chbSaveLogToFile.Checked = config.AppSettings.Settings["SaveLogToFile"]?.Value == "true";
                     //Setting for Sending facility in ACK
                     if (config.AppSettings.Settings["GetSendingFromIncomingMessage"] != null)
                     {

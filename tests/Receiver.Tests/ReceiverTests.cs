@@ -37,8 +37,13 @@ namespace Receiver.Tests
                 File.Copy(Path.Combine(Bin, f), Path.Combine(folder, f));
             XmlDocument cfg = new XmlDocument();
             cfg.Load(Path.Combine(folder, "HL7Receiver.exe.config"));
+            // A null value leaves the key out, as in an older config.
             for (int i = 0; i < settings.Length; i += 2)
-                ((XmlElement)cfg.SelectSingleNode("//appSettings/add[@key='" + settings[i] + "']")).SetAttribute("value", settings[i + 1]);
+            {
+                XmlElement add = (XmlElement)cfg.SelectSingleNode("//appSettings/add[@key='" + settings[i] + "']");
+                if (settings[i + 1] == null) add.ParentNode.RemoveChild(add);
+                else add.SetAttribute("value", settings[i + 1]);
+            }
             cfg.Save(Path.Combine(folder, "HL7Receiver.exe.config"));
             return folder;
         }
@@ -349,6 +354,17 @@ namespace Receiver.Tests
             {
                 wm.Kill();
             }
+        }
+
+        [Fact]
+        public void AConfigWithoutTheHostNameLoadsAndKeepsTheOtherSettings()
+        {
+            // R7: an older config with neither host name key.
+            int port = FreePort();
+            string f = Folder("ListenerPort", port.ToString(), "RemoteApplicationHostName", null);
+            using (Receiver r = new Receiver(f))
+                Assert.Equal(port.ToString(), r.Do("get txtListenerPort"));
+            Assert.Equal(port.ToString(), Setting(f, "ListenerPort"));
         }
 
         [Fact]
