@@ -1154,6 +1154,8 @@ namespace HL7Receiver
                 messFileWriter = new StreamWriter(_altRespMessFileName);
                 // Only the first message from the editor is written.
                 messFileWriter.Write(messageEditor.GetAllMessagesText()[0]);
+                // The saved message is also the override response sent from the next Start.
+                _altRespMessBuffer = Encoding.UTF8.GetBytes(messageEditor.GetAllMessagesText()[0]);
                 messageEditor.Edited = false;
             }
             catch (Exception ex)

@@ -381,5 +381,26 @@ namespace Receiver.Tests
             }
         }
 
+        [Fact]
+        public void TheEditedAndSavedOverrideIsSent()
+        {
+            // R5: the loaded override edited in the editor and saved, then Start.
+            int port = FreePort();
+            string alt = Path.Combine(Temp(), "alt.hl7");
+            File.WriteAllText(alt, "MSH|^~\\&|ALT|AFAC|X|Y|20240101||ACK^A01|A1|P|2.5.1\rMSA|AA|MSG00001\r");
+            using (Receiver r = new Receiver(Folder("ListenerPort", port.ToString())))
+            {
+                r.Stop();
+                r.Do("set tcMain 1");
+                r.Do("check chbSendNonACKResponse true");
+                r.Do("call LoadAltRespMess " + alt);
+                r.Do("set messageEditor.messageTextView.txtMessage " + File.ReadAllText(alt).Replace("ALT|AFAC", "EDITED|EFAC").Replace("\r", "\\r\\n"));
+                r.Do("click btnSave");
+                r.Do("click startToolStripMenuItem");
+                Assert.Equal(File.ReadAllText(alt), Send(port, Adt));
+                Assert.Equal("EDITED", Field(File.ReadAllText(alt), 0, 2));
+            }
+        }
+
     }
 }
