@@ -224,7 +224,7 @@ namespace HL7Receiver
             if (chbSaveLogToFile.Checked)
             {
                 //turn Log on                
-                fsProcess.StartLogToFile(txtLogFilePath.Text + _logFileName);
+                fsProcess.StartLogToFile(txtLogFilePath.Text + (txtLogFilePath.Text == "" || txtLogFilePath.Text.EndsWith("\\") ? "" : "\\") + _logFileName);
             }
             // Reset Listener port and Segment Separator because we can already overrided it in the file
             if (AfterStop)
@@ -465,12 +465,13 @@ namespace HL7Receiver
             // this, so partial paths are ignored.
             if (Directory.Exists(txtLogFilePath.Text))
             {
+                // Stops the current file, also a paused one, so that logging resumes in the new
+                // folder. The file name stays the same; a typed folder may lack its trailing
+                // backslash.
+                fsProcess.StopLogToFile();
                 if (chbSaveLogToFile.Checked)
                 {
-                    // Stops the current file before starting a new one in the new folder. The file
-                    // name stays the same.
-                    fsProcess.StopLogToFile();
-                    fsProcess.StartLogToFile(txtLogFilePath.Text + _logFileName);
+                    fsProcess.StartLogToFile(txtLogFilePath.Text + (txtLogFilePath.Text == "" || txtLogFilePath.Text.EndsWith("\\") ? "" : "\\") + _logFileName);
                 }
                 // Only the in-memory config is updated here. The file is written by
                 // SaveAllConfigValues.
@@ -953,7 +954,7 @@ namespace HL7Receiver
             if ((fsProcess.LogStream == null) && (chbSaveLogToFile.Checked))
             {
                 //not started, starting first time
-                fsProcess.StartLogToFile(txtLogFilePath.Text + _logFileName);
+                fsProcess.StartLogToFile(txtLogFilePath.Text + (txtLogFilePath.Text == "" || txtLogFilePath.Text.EndsWith("\\") ? "" : "\\") + _logFileName);
             }
             else
             {

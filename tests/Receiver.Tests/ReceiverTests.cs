@@ -402,5 +402,26 @@ namespace Receiver.Tests
             }
         }
 
+        [Fact]
+        public void TheLogGoesToTheTypedFolder()
+        {
+            // R4: a folder typed without its trailing separator; another chosen while the log
+            // file is paused.
+            int port = FreePort();
+            string typed = Temp(), paused = Temp();
+            using (Receiver r = new Receiver(Folder("ListenerPort", port.ToString(), "LogFile", Temp() + "/", "SaveLogToFile", "true")))
+            {
+                r.Do("set txtLogFilePath " + typed);
+                Send(port, Adt);
+                Thread.Sleep(1000);
+                r.Do("check chbSaveLogToFile false");
+                r.Do("set txtLogFilePath " + paused);
+                r.Do("check chbSaveLogToFile true");
+                Send(port, Adt.Replace("MSG00001", "MSG00002"));
+                Thread.Sleep(1000);
+            }
+            Assert.Contains("MSG00001", File.ReadAllText(Directory.GetFiles(typed, "HL7Receiver_Log_*.txt").Single()));
+            Assert.Contains("MSG00002", File.ReadAllText(Directory.GetFiles(paused, "HL7Receiver_Log_*.txt").Single()));
+        }
     }
 }
