@@ -32,7 +32,7 @@ namespace HL7MSG
             {
                 if (BaseGet(index) != null)
                 {
-                    BaseRemove(index);
+                    BaseRemoveAt(index);
                 }
                 // The setter removes any entry at the index and then inserts the new one there, so
                 // the list length stays the same.
@@ -100,7 +100,7 @@ namespace HL7MSG
             // Returns false, without throwing, when the item is not in the collection.
             if (BaseIndexOf(item) >= 0)
             {
-                BaseRemove(item);
+                BaseRemove(getKey(item));
                 return true;
             }
             return false;
@@ -297,9 +297,9 @@ namespace HL7MSG
                     }
 
                     // The list is reloaded on each pass to pick up a default set just above; if
-                    // none is set yet, the first entry becomes the default.
+                    // none is set by the last pass, the first entry becomes the default.
                     Load_Remote_Applications_List(config, out RemoteApplicationsConfigurationSection, out DefaultIndex);
-                    if (DefaultIndex == -1)
+                    if (DefaultIndex == -1 && remAppl == remoteApllications[remoteApllications.Count - 1])
                     {
                         remoteApllications[0].IsDefault = true;
                         updateNeeded = true;
