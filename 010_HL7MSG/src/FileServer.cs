@@ -14,7 +14,7 @@ namespace HL7MSG
         #region Data Members
         /// <summary>
         /// Queue&lt;T&gt; is not thread-safe. Watcher events arrive on pool threads while
-        /// WaitForConnection dequeues.
+        /// WaitForConnection dequeues, so both take its lock.
         /// </summary>
         Queue<string> _files = new Queue<string>();
         FileSystemWatcher _Watcher;
@@ -52,7 +52,7 @@ namespace HL7MSG
 
         void OnCreated(object sender, FileSystemEventArgs e)
         {
-            _files.Enqueue(e.FullPath);
+            lock (_files) { _files.Enqueue(e.FullPath); }
         }
 
         public void StartListening(int SendTimeout, int ReceiveTimeout)
@@ -70,19 +70,27 @@ namespace HL7MSG
             
             if (_CurrStream == null)
             {
-                if (_files.Count > 0)
+                lock (_files) { _CurrFilename = _files.Count > 0 ? _files.Dequeue() : null; }
+                if (_CurrFilename != null)
                 {
-                    _CurrFilename = _files.Dequeue();
                     // Encoding.Default with BOM detection means files with a BOM are read using
-                    // the BOM's encoding.
-                    _CurrStream = new StreamReader(_CurrFilename, Encoding.Default, true);
+                    // the BOM's encoding. A file its writer still holds open goes back into the
+                    // queue and is tried again on a later call.
+                    try
+                    {
+                        _CurrStream = new StreamReader(_CurrFilename, Encoding.Default, true);
+                    }
+                    catch (IOException) when (File.Exists(_CurrFilename))
+                    {
+                        lock (_files) { _files.Enqueue(_CurrFilename); }
+                        return null;
+                    }
 
                     char[] buffer = new char[4];
                     // The first four characters are treated as the message header, for example
                     // "MSH|". When one file holds several messages, a repeat of those characters
-                    // marks where the next one starts.
-                    _CurrStream.Read(buffer, 0, 4);
-                    _MessStart = new string(buffer);
+                    // marks where the next one starts. A shorter file gives a shorter header.
+                    _MessStart = new string(buffer, 0, _CurrStream.Read(buffer, 0, 4));
                     // Any '<' in those four characters marks the file as XML. XML files are never
                     // split and are always read as a single message.
                     _IsXml = _MessStart.Contains("<");
@@ -108,10 +116,9 @@ namespace HL7MSG
             while (true)
             {
                 // Each loop step adds one character, so the four-character window checks every
-                // position in the file.
-                _CurrStream.Read(buff, 0, 1);
-                text += new string(buff);
-                if (text.Length >= 4)
+                // position in the file; at the end of the file nothing is added.
+                text += new string(buff, 0, _CurrStream.Read(buff, 0, 1));
+                if (text.Length >= 4 || _CurrStream.EndOfStream)
                 {
                     if (_CurrStream.EndOfStream)
                     {

@@ -112,6 +112,8 @@ namespace HL7MSG
                 Logger.Error("Incoming hot-folder error: " + System.Environment.NewLine + errMsg.Replace("|", "") + System.Environment.NewLine
                                                          + System.Environment.NewLine + "Source file name:" + System.Environment.NewLine + _filename 
                                                          + System.Environment.NewLine + System.Environment.NewLine + "Source file content:" + System.Environment.NewLine + _messtext, null, 3);
+                // What was read of a message that does not parse is not passed on.
+                msg = null;
             }
             msgStr = _messtext;
 
