@@ -273,11 +273,11 @@ namespace HL7MSG
             // anything else is a composite of components.
             if (nd.ChildNodes.Count == 1 && nd.FirstChild.NodeType == XmlNodeType.Text)
             {
-                msgText.Append(ConvertFromXMLFormat(nd.InnerText) + FieldSeparator);
+                msgText.Append(ConvertFromXMLFormat(nd.InnerText, 0) + FieldSeparator);
             }
             else if (nd.ChildNodes.Count > 1 && nd.FirstChild.NodeType == XmlNodeType.Text)
             {
-                msgText.Append(ConvertFromXMLFormat(GetTextNodeWithEscapes(nd)) + FieldSeparator);
+                msgText.Append(ConvertFromXMLFormat(GetTextNodeWithEscapes(nd), 0) + FieldSeparator);
             }
             else
             {
@@ -316,7 +316,7 @@ namespace HL7MSG
                 }
                 if (kd.ChildNodes.Count == 1 && kd.FirstChild.NodeType == XmlNodeType.Text)
                 {
-                    msgText.Append(ConvertFromXMLFormat(kd.InnerText));
+                    msgText.Append(ConvertFromXMLFormat(kd.InnerText, 1));
                 }
                 else
                 {
@@ -332,7 +332,7 @@ namespace HL7MSG
                         }
                         if (ld.ChildNodes.Count == 1 && ld.FirstChild.NodeType == XmlNodeType.Text)
                         {
-                            msgText.Append(ConvertFromXMLFormat(ld.InnerText));
+                            msgText.Append(ConvertFromXMLFormat(ld.InnerText, 2));
                         }
                         else
                         {
@@ -344,7 +344,7 @@ namespace HL7MSG
                                 toAppend += mnd.InnerText + " ";
                             }
 
-                            msgText.Append(ConvertFromXMLFormat(toAppend.Trim()));
+                            msgText.Append(ConvertFromXMLFormat(toAppend.Trim(), 2));
                         }
                         FieldsCounter1 = CurFieldsCounter2 + 1;
                     }
@@ -354,12 +354,23 @@ namespace HL7MSG
             msgText.Append(FieldSeparator);
         }
 
-        private string ConvertFromXMLFormat(string ToConvert)
+        // Level is 0 for a field, 1 for a component and 2 for a subcomponent.
+        private string ConvertFromXMLFormat(string ToConvert, int Level)
         {
-            // Entity text is decoded and line breaks become spaces, since '\r' would end the
-            // segment.
-            return ToConvert.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&amp;", "&").Replace("&quot;", "\"").Replace("&apos;", "'")
-                .Replace("\n", " ").Replace("\r", " ");
+            // The XML reader has already decoded the entities. A separator that cannot be structure
+            // at this level (the field separator anywhere, the component separator in a component,
+            // the subcomponent separator in a subcomponent) is data and gets its HL7 escape, and
+            // line breaks become spaces, since '\r' would end the segment.
+            ToConvert = ToConvert.Replace(FieldSeparator, EscapeSeparator + "F" + EscapeSeparator);
+            if (Level > 0)
+            {
+                ToConvert = ToConvert.Replace(ComponentSeparator, EscapeSeparator + "S" + EscapeSeparator);
+            }
+            if (Level > 1)
+            {
+                ToConvert = ToConvert.Replace(SubComponentSeparator, EscapeSeparator + "T" + EscapeSeparator);
+            }
+            return ToConvert.Replace("\n", " ").Replace("\r", " ");
         }
 
         // two fields are always resrved by MSH so the lowest field index is 2
