@@ -65,8 +65,8 @@ namespace HL7MSG
         }
 
         /// <summary>
-        /// Called on success, on a null read and again in the failure handler, so a message that
-        /// fails after being read can be logged and saved twice.
+        /// Called after each read, again on a null read, and in the failure handler only when the
+        /// read itself failed, so a message that fails after being read is logged and saved once.
         /// </summary>
         private void LogAndSaveFullMessage(ConfigurationHandler config, IServerConnection connection, string msgStr)
         {
@@ -111,6 +111,7 @@ namespace HL7MSG
             string inApplicationName = string.Empty;
 
             string msgStr = "";
+            bool msgSaved = false;
             AckBuilder.ErrorType err_type = AckBuilder.ErrorType.MessageParseFailed;
             while (connection.IsConnected())
             {
@@ -128,10 +129,13 @@ namespace HL7MSG
                     // acknowledgement text and code.
                     err_type = AckBuilder.ErrorType.MessageParseFailed;
                     msgOut = null;
+                    msgIn = null;
+                    msgSaved = false;
                     try
                     {
                         msgIn = connection.ReadRequest(config, messageBufferPrefix, messageBufferSufix, out inApplicationName, out inFacility, out isTestMessage, out msgStr);
                         this.LogAndSaveFullMessage(config, connection, msgStr);
+                        msgSaved = true;
                     }
                     catch (ReadMessageException ex)
                     {
@@ -209,7 +213,8 @@ namespace HL7MSG
                     {
                         ExceptionText += ", Inner exception: <<<" + ex.InnerException.Message + ">>>";
                     }
-                    this.LogAndSaveFullMessage(config, connection, msgStr);
+                    if (!msgSaved)
+                        this.LogAndSaveFullMessage(config, connection, msgStr);
                     Logger.Error(_ThreadName + ": ", ex, 34);
                     int index = -1;
                     RemoteApplicationElement remEl = config.FindRemoteApplicationByNameAndFacility(inApplicationName, inFacility, out index);
