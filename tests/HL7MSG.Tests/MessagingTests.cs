@@ -16,7 +16,7 @@ namespace HL7MSG.Tests
     /// InboundThread as HL7Receiver creates it (with its FileSaveMessageProcessing), on 127.0.0.1,
     /// talked to with the client connection OutboundThread sends with; and the hot folders.
     /// </summary>
-    public class MessagingTests : IDisposable
+    public partial class MessagingTests : IDisposable
     {
         const string Adt = "MSH|^~\\&|HL7Sender|Sender|HL7Receiver|Receiver|20240101120000||ADT^A01|MSG00001|P|2.5.1\r" +
             "EVN|A01|20240101120000\rPID|1||12345^^^HOSP^MR||DOE^JOHN||19700101|M\rPV1|1|I\r";
