@@ -72,7 +72,8 @@ namespace DAL
                 {
                     if (c2.ColumnName == c1.ColumnName)
                     {
-                        fnd = true;
+                        fnd = c2.ColumnType == c1.ColumnType && c2.ColumnLength == c1.ColumnLength &&
+                            c2.IsNullable == c1.IsNullable && c2.IsIdentity == c1.IsIdentity;
                         break;
                     }
                 }
