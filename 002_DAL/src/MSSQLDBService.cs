@@ -734,8 +734,8 @@ namespace DAL
         public void UpdateDICOMApplication(int ApplicationId, string alias, string ae_title, string host, string port, string TS_group)
         {
             ExecuteParameterQuery("UPDATE [dbo].[DICOM_APPLICATIONS] SET [alias] = @alias,[ae_title] = @ae_title,[host] = @host,[port] = @port"
-                                     + " WHERE id=" + ApplicationId.ToString(),
-                                     TextParam("@alias", alias), TextParam("@ae_title", ae_title), TextParam("@host", host), TextParam("@port", port));
+                                     + (TS_group != "None" ? ",[dcm_profile] = @dcm_profile" : "") + " WHERE id=" + ApplicationId.ToString(),
+                                     TextParam("@alias", alias), TextParam("@ae_title", ae_title), TextParam("@host", host), TextParam("@port", port), TextParam("@dcm_profile", TS_group));
         }
         #endregion
 

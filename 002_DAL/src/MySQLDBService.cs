@@ -376,25 +376,15 @@ namespace DAL
                     /// "binary" "varbinary" "image". are assumed to a 8digit ASCII
                     if (column.ColumnType.Contains("binary"))
                     {
-                        string tmpColumnType = column.ColumnType;
-                        if (column.ColumnLength > 0)
-                        {
-                            tmpColumnType = tmpColumnType + "(" + column.ColumnLength.ToString() + ")";
-                        }
-                        else
-                        {
-                            tmpColumnType = tmpColumnType + "(max)";
-                        }
-
                         try
                         {
                             //convert the base64 string into a byte array
                             byte[] tmpByte = System.Convert.FromBase64String(value);
-                            value = "CONVERT(" + tmpColumnType + ", '" + EscapeValue(System.Text.Encoding.Default.GetString(tmpByte)) + "')";
+                            value = "CONVERT('" + EscapeValue(System.Text.Encoding.Default.GetString(tmpByte)) + "', BINARY)";
                         }
                         catch (Exception ex)
                         {
-                            value = "CONVERT(" + tmpColumnType + ", '" + EscapeValue(value) + "')";
+                            value = "CONVERT('" + EscapeValue(value) + "', BINARY)";
                         }
                     }
                     sbValues.Append(value);
@@ -549,7 +539,7 @@ namespace DAL
             sb.AppendLine("(que_retry_count < " + MaximumRetries + ") AND ");
 
             float retryFrq = RetryFrequency / 60f / 60f / 24f;
-            sb.AppendLine("(que_update_date < -" + retryFrq.ToString(new CultureInfo("en-US").NumberFormat) + " + NOW()) ");
+            sb.AppendLine("(que_update_date < NOW() - INTERVAL " + retryFrq.ToString(new CultureInfo("en-US").NumberFormat) + " * 86400 SECOND) ");
 
             sb.AppendLine("ORDER BY que_id");
 
@@ -652,7 +642,7 @@ namespace DAL
         public void UpdateDICOMApplication(int ApplicationId, string alias, string ae_title, string host, string port, string TS_group)
         {
             ExecuteQuery("UPDATE DICOM_APPLICATIONS SET alias = '" +
-            EscapeValue(alias) + "',ae_title = '" + EscapeValue(ae_title) + "',host = '" + EscapeValue(host) + "',port = " + FormatPort(port) + " WHERE id=" + ApplicationId.ToString(),false );
+            EscapeValue(alias) + "',ae_title = '" + EscapeValue(ae_title) + "',host = '" + EscapeValue(host) + "',port = " + FormatPort(port) + (TS_group != "None" ? ",dcm_profile = '" + EscapeValue(TS_group) + "'" : "") + " WHERE id=" + ApplicationId.ToString(),false );
             
         }
         private static string FormatPort(string port)

@@ -699,7 +699,7 @@ namespace DAL
 
             //Transform seconds to days
             float RetryDays = (((float)RetryFrequency / (float)60) / (float)60) / (float)24;
-            sb.AppendLine(@"(CAST(strftime('%s', que_update_date) AS INT) < -" + RetryDays.ToString(new System.Globalization.CultureInfo("en-US").NumberFormat) + @" + CAST(strftime('%s', datetime('now','localtime')) AS INT)) ");           
+            sb.AppendLine(@"(CAST(strftime('%s', que_update_date) AS INT) < -" + RetryDays.ToString(new System.Globalization.CultureInfo("en-US").NumberFormat) + @" * 86400 + CAST(strftime('%s', datetime('now','localtime')) AS INT)) ");           
             sb.AppendLine("ORDER BY que_id");
 
             DataTable dt = GetTable(QueueTableName, sb.ToString());
@@ -774,7 +774,7 @@ namespace DAL
 
         public void UpdateDICOMApplication(int ApplicationId, string alias, string ae_title, string host, string port, string TS_group)
         {
-            ExecuteQuery("UPDATE DICOM_APPLICATIONS SET alias = '" + EscapeSqlString(alias) + "',ae_title = '" + EscapeSqlString(ae_title) + "',host = '" + EscapeSqlString(host) + "',port = " + port + " WHERE id=" + ApplicationId.ToString(), false);
+            ExecuteQuery("UPDATE DICOM_APPLICATIONS SET alias = '" + EscapeSqlString(alias) + "',ae_title = '" + EscapeSqlString(ae_title) + "',host = '" + EscapeSqlString(host) + "',port = " + port + (TS_group != "None" ? ",dcm_profile = '" + EscapeSqlString(TS_group) + "'" : "") + " WHERE id=" + ApplicationId.ToString(), false);
         }
      
         #endregion

@@ -63,6 +63,10 @@ namespace DAL.Tests
             Assert.Equal(2, rows.Rows.Count);
             Assert.Equal("PACSAE", rows.Rows[0]["ae_title"]);
             Assert.Equal("CTAE", rows.Rows[1]["ae_title"]);
+
+            // C5: an update also stores the transfer syntax group.
+            DBService.UpdateDICOMApplication(Convert.ToInt32(rows.Rows[1]["id"]), "CT", "CTAE", "127.0.0.1", "11112", "JPEG");
+            Assert.Equal("JPEG", DBService.GetDICOMApplications().Rows[1]["dcm_profile"]);
         }
 
         static QueueRow Row(MessageStatus status, int retries)
@@ -95,6 +99,8 @@ namespace DAL.Tests
             queue = DBService.GetMessagesQueue("HL7_QUEUE", 3, 0);
             Assert.Equal(1, queue.Rows.Count);
             Assert.Equal((int)MessageStatus.Error, Convert.ToInt32(queue.Rows[0]["que_status"]));
+            // An error row is retried only once RetryFrequency seconds have passed since its update.
+            Assert.Equal(0, DBService.GetMessagesQueue("HL7_QUEUE", 3, 60).Rows.Count);
         }
 
         // B1: CopyFromBackup <folder> recreates the views and copies the files into CleanDefinitions.
@@ -115,6 +121,34 @@ namespace DAL.Tests
             DBService.LoadCurrentDBService("Data Source=" + Path.Combine(clean, "DicomServer.db") + "; Version=3;", "SQLite");
             Assert.Contains("CMOVE_IMAGE_VIEW", DBService.AllTablesList);
             Assert.Contains("CFIND_ScheduledProcedureStepSequence_VIEW", DBService.AllTablesList);
+        }
+
+        // S1 on MySQL: a binary column is inserted from its Base64 value.
+        [Fact]
+        public void MySqlInsertsBinaryColumn()
+        {
+            Connect("mysql");
+            DBService.ExecuteQuery("DROP TABLE IF EXISTS BIN_DATA", false);
+            DBService.ExecuteQuery("CREATE TABLE BIN_DATA (id int AUTO_INCREMENT PRIMARY KEY, data varbinary(16))", false);
+            DBService.LoadCurrentDBService(MySqlConn, "mysql");
+            string sql = "";
+            TableEntry t = DBService.FindTable("BIN_DATA");
+            DBService.InsertRow("BIN_DATA", true, t.ColumnsList, t.ColumnsList.ConvertAll(c => c.ColumnName == "data" ? "SDc=" : ""), ref sql);
+            Assert.Equal(new byte[] { 72, 55 }, DBService.GetAllDataFromTable("BIN_DATA").Rows[0]["data"]);
+        }
+
+        // A column whose type changed makes two versions of a table differ.
+        [Fact]
+        public void TableEntryComparesColumnTypes()
+        {
+            DataTable cols = new DataTable();
+            foreach (string c in new[] { "COLUMN_NAME", "DATA_TYPE", "IS_NULLABLE", "CHARACTER_MAXIMUM_LENGTH" })
+                cols.Columns.Add(c);
+            cols.Rows.Add("port", "int", "YES", null);
+            cols.Rows.Add("port", "varchar", "YES", "10");
+            TableEntry t = new TableEntry("T", new[] { cols.Rows[0] }, null, null, null);
+            Assert.True(t.IsEqual(new TableEntry(t)));
+            Assert.False(t.IsEqual(new TableEntry("T", new[] { cols.Rows[1] }, null, null, null)));
         }
     }
 }
