@@ -138,9 +138,9 @@ namespace DICOMHandler
                     if (!MainLevelOnly)
                     {
                         Alias.AppendChild(node);
-                        LoadSequence(el, doc, node, StructureOnly);
                         if (fileIdIndex == -1)
                             fileIdIndex = Alias.ChildNodes.Count-1;
+                        LoadSequence(el, doc, node, StructureOnly);
                     }
                 }
             }

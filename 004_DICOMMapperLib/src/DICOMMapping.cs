@@ -230,7 +230,7 @@ namespace DICOMMapperLib
                     catch (Exception fileEx)
                     {
                         HL7MSG.Logger.Error("DICOM Mapping of '" + FilePath + "' failed", new Exception(fileEx.Message), EventLogEvents.Error_DicomMapper);
-                        state = MappingState.FileNotExist;
+                        state = File.Exists(FilePath) ? MappingState.Failed : MappingState.FileNotExist;
                     }
 
                     // Status is written before the progress marker; if saving the marker fails,

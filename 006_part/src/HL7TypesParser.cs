@@ -67,13 +67,10 @@ public class HL7Type
             HL7Type TempType = null;
             foreach (string strChildName in _ChildNames)
             {
-                // Child names with no matching type are dropped, which shifts later children down
-                // one index; ToXml then pairs component texts with the wrong child types.
+                // A child name with no matching type keeps its place as null, so later children
+                // keep their index; ToXml writes that component's text as it is.
                 TempType = pHL7TypesParser.FindTypeByName(strChildName);
-                if (TempType != null)
-                {
-                    _ChildTypes.Add(TempType);
-                }
+                _ChildTypes.Add(TempType);
             }
         }
     } // end: void FillChilds(HL7TypesParser pHL7TypesParser)
@@ -99,7 +96,7 @@ public class HL7Type
                     tmpNode = V2Xml.CreateNode(System.Xml.XmlNodeType.Element, this.TypeName + "." + cnt.ToString(), null);
 
                     //use the definition to display this if possible
-                    if (ChildCount > i)
+                    if (ChildCount > i && _ChildTypes[i] != null)
                     {
                         if (_ChildTypes[i].IsComposite)
                         {

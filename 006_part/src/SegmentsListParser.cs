@@ -36,6 +36,8 @@ public class SegmentsListParser
             {
                 ReadSegments();
             }
+            else
+                _segList.Clear();
         } // end: if (_pathToRules != PathToRules)
     } // end: public SegmentsListParser(string PathToRules)
 
