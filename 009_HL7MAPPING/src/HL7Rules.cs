@@ -203,6 +203,7 @@ namespace HL7MAPPING
         {
             if (File.Exists(_pathToXMLs))
             {
+                _Events.Clear();
                 LoadEventsToInnerList(RulesDirection.Inbound);
                 LoadEventsToInnerList(RulesDirection.Outbound);            
             }

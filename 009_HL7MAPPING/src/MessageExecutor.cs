@@ -541,7 +541,7 @@ namespace HL7MAPPING
                     {
                         for (int i = 0; i < te.FKList.Count; i++)
                         {
-                            if (_msgRules.FindTableByName(te.FKList[i].ParentTableName) != null && FindTableInProceedList(te.FKList[i].ParentTableName) == null)
+                            if (te.FKList[i].ParentTableName.ToUpper() != te.TableName.ToUpper() && _msgRules.FindTableByName(te.FKList[i].ParentTableName) != null && FindTableInProceedList(te.FKList[i].ParentTableName) == null)
                             {
                                 foreignExists = false;
                                 break;
@@ -878,9 +878,10 @@ namespace HL7MAPPING
              ProceedTableRow pRow = te.ProceededRows[te.ProceededRows.Count - 1];
             foreach (ProceedTableColumn col in pRow.ProceededColumns)
             {
-                if (col.ColumnInfo.ColumnType.Contains("binary"))
+                if (col.ColumnInfo.ColumnType.Contains("binary") && row[col.ColumnInfo.ColumnName] is byte[])
                 {
-                    // Binary columns are copied as bytes, not text.
+                    // Binary columns are copied as bytes, not text; a database null goes in as
+                    // empty text.
                     pRow.SetFieldValue(col.ColumnInfo.ColumnName, (byte[])row[col.ColumnInfo.ColumnName]);
                 }
                 else
@@ -944,12 +945,12 @@ namespace HL7MAPPING
                         }
                     }
                     string val = row[col.ColumnInfo.ColumnName].ToString().Trim();
-                    if (col.ColumnInfo.ColumnType.Contains("binary"))
+                    if (col.ColumnInfo.ColumnType.Contains("binary") && row[col.ColumnInfo.ColumnName] is byte[])
                     {
                         try
                         {
-                            // Binary data goes into the message as Base64; if the cast gives no
-                            // byte array, the default text encoding is tried instead.
+                            // Binary data goes into the message as Base64; a database null keeps
+                            // its empty text.
                             val = System.Convert.ToBase64String(row[col.ColumnInfo.ColumnName] as byte[]);
                         }
                         catch (Exception) //overwrite to the text value
@@ -1266,7 +1267,7 @@ namespace HL7MAPPING
 
             // Written without key lists, so the composed field always goes into the last segment
             // of its path.
-            LoadEntireFieldToMessageXML(root, rules[0], fieldToWrite, ProceededTableName);
+            LoadEntireFieldToMessageXML(root, rules[0], fieldToWrite, ProceededTableName, new List<ForeignKey>(), new List<ForeignKey>());
         }
 
         private bool IsFKTheSame(XmlNode parNode, List<ForeignKey> ParentKeys, List<ForeignKey> FKKeys, ProceedTableRow tr = null)

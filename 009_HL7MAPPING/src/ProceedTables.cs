@@ -171,6 +171,8 @@ namespace HL7MAPPING
             //we padd date to make it normal length
             if (MsgDate.Length <= 8)
             {
+                if (MsgDate.Length == 4)
+                    MsgDate += "01";//add month if absent
                 if (MsgDate.Length == 6)
                     MsgDate += "01";//add day if absent
                 MsgDate += "0000";//supply time

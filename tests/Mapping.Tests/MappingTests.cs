@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Threading.Tasks;
 using DAL;
 using HL7Library;
 using HL7MAPPING;
@@ -143,6 +144,70 @@ namespace Mapping.Tests
             Assert.False(MapInbound(rules, Oru + "OBX|1|ST|GLU||6.1\rOBX|2|ST|NA||BAD\r", ref err));
             Assert.Contains("INSERT INTO ORU_RESULT", err);
             Assert.Equal(2, DBService.GetAllDataFromTable("ORU_RESULT").Rows.Count);
+        }
+
+        [Fact]
+        public void ReloadEventsListsAnAddedEventOnce()
+        {
+            HL7Rules rules = LoadRules(Path.Combine(Folder, "built_in_mapping.HL7KIT"));
+            rules.SaveRulesToLoadedXML(RulesDirection.Inbound, "ADTA04", false);
+            rules.ReloadEvents();
+            Assert.Equal(new[] { "ADTA01", "ADTA04", "ADTA01" }, rules.Events.ConvertAll(e => e.EventType));
+        }
+
+        [Fact]
+        public void BirthDateOfOnlyAYearIsMapped()
+        {
+            string err = "";
+            Assert.True(MapInbound(LoadRules(Path.Combine(Folder, "built_in_mapping.HL7KIT")), Adt.Replace("19700102", "1970"), ref err), err);
+            Assert.Equal(new DateTime(1970, 1, 1), Convert.ToDateTime(DBService.GetAllDataFromTable("ADT_PATIENT").Rows[0]["birth_date"]));
+        }
+
+        [Fact]
+        public async Task ATableReferencingItselfIsMapped()
+        {
+            DBService.ExecuteQuery("CREATE TABLE ADT_NOTE(id INTEGER PRIMARY KEY AUTOINCREMENT, prev_id INTEGER REFERENCES ADT_NOTE(id), sex varchar(1))", false);
+            DBService.LoadCurrentDBService(_conn, "SQLite", true);
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".HL7KIT");
+            File.WriteAllText(path, "<RULES><Inbound><ADTA01>" +
+                "<Rule MsgAlias='' MsgSegment='PID' MsgField='AdministrativeSex' SeqNum='8' TblName='ADT_NOTE' TblField='sex' />" +
+                "</ADTA01></Inbound><Outbound /></RULES>");
+            HL7Rules rules = LoadRules(path);
+            string err = "";
+            Task<bool> map = Task.Run(() => MapInbound(rules, Adt, ref err));
+            Assert.Same(map, await Task.WhenAny(map, Task.Delay(30000)));
+            Assert.True(await map, err);
+            Assert.Equal("M", DBService.GetAllDataFromTable("ADT_NOTE").Rows[0]["sex"]);
+        }
+
+        [Fact]
+        public void OutboundOruIsBuiltFromAnOrderAndItsResults()
+        {
+            DBService.ExecuteQuery("CREATE TABLE ORU_ORDER(id INTEGER PRIMARY KEY AUTOINCREMENT, placer varchar(20), scan varbinary(10))", false);
+            DBService.ExecuteQuery("CREATE TABLE ORU_OBS(id INTEGER PRIMARY KEY AUTOINCREMENT, order_id INTEGER REFERENCES ORU_ORDER(id), code varchar(20), txt varchar(20), value varchar(20), chart varbinary(10))", false);
+            DBService.ExecuteQuery("INSERT INTO ORU_ORDER(placer) VALUES ('P1')", false);
+            DBService.ExecuteQuery("INSERT INTO ORU_OBS(order_id, code, txt, value) VALUES (1, 'GLU', 'Glucose', '5.5'), (1, 'NA', 'Sodium', '140')", false);
+            DBService.LoadCurrentDBService(_conn, "SQLite", true);
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".HL7KIT");
+            File.WriteAllText(path, "<RULES><Inbound /><Outbound><ORUR01 StartTable='ORU_ORDER' StartField='id'>" +
+                "<Rule MsgAlias='RESULTS' MsgSegment='OBR' MsgField='PlacerOrderNumber' SeqNum='2' TblName='ORU_ORDER' TblField='placer' />" +
+                "<Rule MsgAlias='RESULTS' MsgSegment='OBX' MsgField='ObservationIdentifier' SeqNum='3' Component='1' TblName='ORU_OBS' TblField='code' />" +
+                "<Rule MsgAlias='RESULTS' MsgSegment='OBX' MsgField='ObservationIdentifier' SeqNum='3' Component='2' TblName='ORU_OBS' TblField='txt' />" +
+                "<Rule MsgAlias='RESULTS' MsgSegment='OBX' MsgField='ObservationValue' SeqNum='5' TblName='ORU_OBS' TblField='value' />" +
+                "</ORUR01></Outbound></RULES>");
+            HL7Rules rules = LoadRules(path);
+            rules.ReadRulesFromLoadedXML(RulesDirection.Outbound, "ORUR01");
+            ExecuteConfiguration conf = new ExecuteConfiguration("^~\\&", "HL7SERVICE", "FAC", "RECV", "RFAC",
+                "False", "ORU^R01", "Q1", "", "2.5.1", "", "");
+            string structure = FlavorFactory.CreateFlavor(Folder, ".251", "\r").CreateMessage().WriteMessageStructureToXML("ORUR01");
+            string text = "", err = "";
+
+            // The binary columns hold database nulls; the second result's composed OBX-3 goes
+            // into a segment of its own.
+            Assert.True(rules.BuildMessage(1, structure, "\r", ref text, conf, ref err), err);
+            Assert.Contains("\rOBR||P1|", text);
+            Assert.Contains("\rOBX|||GLU^Glucose||5.5|", text);
+            Assert.Contains("\rOBX|||NA^Sodium||140|", text);
         }
     }
 }
