@@ -74,10 +74,11 @@ namespace HL7Service
                 // then additional rules is defined
                 if (!res.AdditionalRule.Enabled)
                 {
-                    // A disabled partner rule is still processed below when UnmappedMessagesACK is
-                    // set.
+                    // A disabled partner rule stores nothing; with UnmappedMessagesACK set the
+                    // message is still acknowledged, as on the default rules.
                     if (!_config.UnmappedMessagesACK)
                         throw new ApplicationException("Mapping defined but disabled for message type " + ett);
+                    else return;
                 }
 
                 if (!res.AdditionalRule.ProceedMessage(inMessage.WriteXML(), false, 

@@ -261,5 +261,24 @@ namespace Service.Tests
                 return sb.ToString().TrimStart('\x0b');
             }
         }
+
+        [Fact]
+        public void DisabledPartnerMappingStoresNothingAndAcknowledges()
+        {
+            int port = FreePort();
+            MakeFolder(FreePort(), new string[] { "ListenerPort", port.ToString(), "UnmappedACK", "true" });
+            File.WriteAllText(Path.Combine(_folder, "partner.HL7KIT"), File.ReadAllText(Path.Combine(_folder, "built_in_mapping.HL7KIT")).Replace("<ADTA01 Enabled=\"true\" Response", "<ADTA01 Enabled=\"false\" Response"));
+            Configuration config = ConfigurationManager.OpenExeConfiguration(Path.Combine(_folder, "HL7Service.exe"));
+            RemoteApplicationElement app = ((RemoteApplicationsConfigurationHandler)config.Sections["RemoteApplications"]).RemoteApplications[0];
+            app.UseSpecificXML = true;
+            app.AppMappingFile = "partner.HL7KIT";
+            config.Save(ConfigurationSaveMode.Modified);
+
+            StartConsole();
+            Assert.True(WaitFor(() => Listening(port)));
+            string id = "S1D" + Environment.TickCount;
+            Assert.Contains("MSA|AA|MSG1", Send(port, string.Format(Adt, id)));
+            Assert.Empty(Rows("ADT_PATIENT", "patient_id = '" + id + "'"));
+        }
     }
 }
