@@ -124,9 +124,9 @@ namespace UninstallActions
                       {
                         try
                         {
-                          // Stop only sends the stop request and does not wait for Stopped, so a
-                          // service may still be shutting down when the copies start.
+                          // The copies start only once the service has stopped, or after 30 seconds.
                           Service.Stop();
+                          Service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                          }
                         catch{}
                     }
