@@ -13,9 +13,9 @@ namespace HL7Library {
         {
             foreach (HL7Structure mStr in _AllVersions)
             {
-                // The key is folder plus version only, so a later call with a different segment
-                // separator gets the first instance's separator.
-                if (mStr.PathToDefinitions == PathToDefinitions && mStr.MessageVersion == MsgVersion)
+                // The key is folder, version and segment separator, so each separator gets its own
+                // instance.
+                if (mStr.PathToDefinitions == PathToDefinitions && mStr.MessageVersion == MsgVersion && mStr.SegmentSeparator == SegmentSeparator)
                 {
                     return mStr;
                 }

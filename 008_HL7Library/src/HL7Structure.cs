@@ -30,6 +30,11 @@ namespace HL7Library
             get { return _MessageVersion; }
         }
 
+        public string SegmentSeparator
+        {
+            get { return _SegmentSeparator; }
+        }
+
         public HL7Structure(string PathToDefinitions, string MessageVersion, string SegmentSeparator)
         {
             LoadSegments(PathToDefinitions,MessageVersion);
@@ -115,6 +120,7 @@ namespace HL7Library
         private void LoadMessagesStructures(string PathToDefinitions, string MessageVersion)
         {
             _HL7MessageStructures.Clear();
+            _HL7MessageStructuresErrors.Clear();
             string pathToMesgStrcs = System.IO.Path.Combine(PathToDefinitions, "msgRules" + MessageVersion);
             if (File.Exists(pathToMesgStrcs))
             {
