@@ -94,14 +94,14 @@ namespace HL7Library
             string sEventType = _MyEventType.Replace(ComponentSeparator, "");
             HL7MessageStructure msgStruct = _messageStructure.FindMessageStructureByEventType(sEventType);
             
-            // If the rules file has an error entry for this event type, Read returns without
-            // parsing. _message then stays null and no segments are added.
+            // If the rules file has an error entry for this event type, that error is thrown
+            // instead of the missing-definition one.
             if (msgStruct == null)
             {
                 string res = _messageStructure.FindMessageErrorByEventType(sEventType);
                 if (res != "")
                 {
-                    return;
+                    throw new ReadException("Event type " + sEventType + "." + res, 8457, 0);
                 }
                 throw new ReadException("Event type "+sEventType+". Structure definition is not defined in msgRules file", 8452, 0);
             }
@@ -115,6 +115,7 @@ namespace HL7Library
             // MyEventType returns the same field as _MyEventType, so this key matches the
             // sEventType used for the lookup.
             _message = new HL7MessageStructure(MyEventType.Replace(ComponentSeparator, ""));
+            _allSegments.Clear();
             ParseMessage(messageText, msgStruct);
 
         }
@@ -231,14 +232,14 @@ namespace HL7Library
         /// <returns></returns>
         public string ReadComponentValue(int FieldNum, int RepNum, int CompNum, int StructOnly)
         {
-            // RemoveEmptyEntries discards empty repetitions and components, so later ones shift
-            // down. For example, the second component of "A^^C" is "C", not "".
-            String[] vals = ReadFieldValue(FieldNum).Split(new string[] { RepetitionSeparator }, StringSplitOptions.RemoveEmptyEntries);
+            // Empty repetitions and components keep their place, so the second component of
+            // "A^^C" is "".
+            String[] vals = ReadFieldValue(FieldNum).Split(new string[] { RepetitionSeparator }, StringSplitOptions.None);
             // RepNum and CompNum are 1-based. Zero or a negative value makes the index -1 or
             // lower.
             if (RepNum <= vals.Length)
             {
-                string[] subvals = vals[RepNum - 1].Split(new string[] { ComponentSeparator }, StringSplitOptions.RemoveEmptyEntries);
+                string[] subvals = vals[RepNum - 1].Split(new string[] { ComponentSeparator }, StringSplitOptions.None);
                 if (CompNum <= subvals.Length)
                     return subvals[CompNum - 1];
             }
@@ -354,17 +355,16 @@ namespace HL7Library
             }
             
             // Separators are appended until the count reaches repNumber, and then the value goes
-            // after them. Unlike the read above, these writes use index fieldNumber-1 even for
-            // MSH.
+            // after them, into the same field as the read above.
             if (repNumber > ComponentCurInField)
             {
                 int separatorsToAdd = repNumber - ComponentCurInField;
                 for (int i = 0; i < separatorsToAdd; i++)
                 {
-                    seg.HL7Fields[fieldNumber - 1].Value = seg.HL7Fields[fieldNumber - 1].Value + ComponentSeparator;
+                    seg.HL7Fields[ind].Value = seg.HL7Fields[ind].Value + ComponentSeparator;
                 }
             }
-            seg.HL7Fields[fieldNumber - 1].Value = seg.HL7Fields[fieldNumber - 1].Value + newComponent;
+            seg.HL7Fields[ind].Value = seg.HL7Fields[ind].Value + newComponent;
         }
 
         /// <summary>
@@ -390,17 +390,17 @@ namespace HL7Library
         {
             string resMess = ToString();
 
-            // The array allocated here is replaced by GetBytes. The copy stops at the smallest of
-            // the three lengths, but the full string length is always returned, so callers can
-            // detect truncation.
+            // The array allocated here is replaced by GetBytes. The copy stops at the smaller of
+            // the two lengths, but the full byte count is always returned, so callers can detect
+            // truncation.
             byte[] converted = new byte[length];
             converted = Encoding.Default.GetBytes(resMess);
 
-            for (int i = 0; i < resMess.Length && i < length && i < converted.Length; i++)
+            for (int i = 0; i < length && i < converted.Length; i++)
             {
                 data[i] = converted[i];
             }
-            return resMess.Length;
+            return converted.Length;
         }
 
         /// <summary>
@@ -460,8 +460,8 @@ namespace HL7Library
 
 
             // Splitting text that ends with a separator leaves an empty last item. The loops skip
-            // empty items, and the completeness check expects SegmInd to equal the item count
-            // minus one.
+            // empty items, and the completeness check expects SegmInd to be past the last segment
+            // or on an empty item.
             string[] segments = MessageText.Split(new String[] { _SegmentSeparator }, StringSplitOptions.None);
             //correct fool: one field in segment bust delete at the end FieldSeparator
             for (int i = 0; i < segments.Length; i++)
@@ -491,8 +491,8 @@ namespace HL7Library
                     break;
                 }
             }
-            //all segments must be parsed - SegmInd must be equals segments.length
-            if (SegmInd != segments.Length - 1)
+            //all segments must be parsed - SegmInd must be past them or on an empty item
+            if (SegmInd < segments.Length && segments[SegmInd] != "")
             { 
                 if(ChildError)
                     throw new Exception("Segment " + segments[SegmInd - 1].Substring(0, 3) + " is not defined in msgRules file before segment " + segments[SegmInd].Substring(0, 3));
