@@ -123,9 +123,9 @@ namespace HL7Library
             try
             {
                 string sLoc = Brackets.ExtractPortion(text);
-                // IndexOf finds the first occurrence of the portion's text, which can come before
-                // the actual bracket if the same text appears earlier.
-                int idx = text.IndexOf(sLoc);
+                // The portion's position is the first occurrence of its text right after an
+                // opening bracket, so the same text earlier in the line is skipped.
+                int idx = PortionIndex(text, sLoc);
                 string tempLine = text;
                 while (sLoc != "")
                 {
@@ -137,7 +137,7 @@ namespace HL7Library
                     // inside the tail.
                     tempLine = tempLine.Substring(idx + sLoc.Length + 1);
                     sLoc = Brackets.ExtractPortion(tempLine);
-                    idx = tempLine.IndexOf(sLoc);
+                    idx = PortionIndex(tempLine, sLoc);
                 }
             }
             catch (Exception)
@@ -145,6 +145,16 @@ namespace HL7Library
                 throw new Exception("Bracket pair are not valid: " + text);
             }
             return partInBrackets;
+        }
+
+        private static int PortionIndex(string text, string portion)
+        {
+            int idx = text.IndexOf(portion);
+            while (portion != "" && (idx < 1 || Brackets.FindBracketPairByStart(text.Substring(idx - 1, 1)) == null))
+            {
+                idx = text.IndexOf(portion, idx + 1);
+            }
+            return idx;
         }
 
         private void ProceedBracket(string bracketText, int bracketIdx, int nextBracketIdx, string MessText, IHL7MessageEntity parent, List<HL7Segment> _allSegments)
@@ -230,8 +240,8 @@ namespace HL7Library
             List<string> parts = ParseBrackets(bracketText, out idxsLoc);
 
             // Nothing follows the bracket, so its inner parts are attached straight to the current
-            // parent.
-            if (after == "") //если после скобок нет текста
+            // parent; a bracket of plain segments is read below.
+            if (after == "" && parts.Count > 0) //если после скобок нет текста
             {
                 LoopBrackets(parts, idxsLoc, bracketText, parent, _allSegments);
                 return;
