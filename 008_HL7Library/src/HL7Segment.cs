@@ -71,13 +71,14 @@ namespace HL7Library
         }
 
         /// <summary>
-        /// The copy shares the field list with the source, so adding a field to either changes
-        /// both.
+        /// The copy gets its own fields, with the source's names, types, values and paths.
         /// </summary>
         public HL7Segment(HL7Segment fromSegment)
         {
             _Name = fromSegment.Name;
-            _HL7Fields = fromSegment.HL7Fields;
+            _HL7Fields = new List<HL7Field>();
+            foreach (HL7Field fld in fromSegment.HL7Fields)
+                _HL7Fields.Add(new HL7Field(fld.Name, fld.Type, fld.Value, fld.IndexPathInEventStructure));
             _Filled = false;
         }
 
