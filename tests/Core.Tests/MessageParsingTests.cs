@@ -83,5 +83,83 @@ namespace Core.Tests
             Exception ex = Assert.ThrowsAny<Exception>(() => Read(Adt + "OBX|1|NM|X||1\r"));
             Assert.Contains("OBX", ex.Message);
         }
+
+        [Fact]
+        public void LastSegmentWithoutSeparatorIsReadOrRefused()
+        {
+            Assert.Equal(Adt, Read(Adt.TrimEnd('\r')).ToString());
+            Assert.ThrowsAny<Exception>(() => Read(Adt + "OBX|1|NM|X||1"));
+        }
+
+        [Fact]
+        public void ComponentsKeepTheirPlace()
+        {
+            IMessage msg = Read(Adt);
+            msg.ReadFirstSegm();
+            msg.PutComponentN("ADT_A01", 9, 2);
+            Assert.Equal("ADT^A01^ADT_A01", msg.ReadFieldValue(9));
+            Assert.Equal("MSG00001", msg.ReadFieldValue(10));
+            msg.ReadNextSegment();
+            msg.ReadNextSegment();
+            Assert.Equal("HOSP", msg.ReadComponentValue(3, 1, 4, 0));
+        }
+
+        [Fact]
+        public void BuiltMessageKeepsItsSegmentsWhenTypeAndXmlAreAsked()
+        {
+            IMessage ack = FlavorFactory.CreateFlavor(Folder, ".251", "\r").CreateMessage();
+            ack.InsertSegment("MSH");
+            ack.PutField("|", 1, 0);
+            ack.PutField(@"^~\&", 2, 0);
+            ack.PutComponent("ACK", 9, 0);
+            ack.PutComponentN("A01", 9, 1);
+            ack.InsertSegment("MSA");
+            ack.PutField("AA", 1, 0);
+            string text = ack.ToString();
+
+            Assert.Equal("ACK^A01", ack.GetMessageType());
+            Assert.Contains("<MSA", ack.WriteXML());
+            Assert.Equal(text, ack.ToString());
+        }
+
+        [Fact]
+        public void FlavorKeepsItsOwnSegmentSeparator()
+        {
+            FlavorFactory.CreateFlavor(Folder, ".251", "\r");
+            IMessage msg = FlavorFactory.CreateFlavor(Folder, ".251", "\n").CreateMessage();
+            msg.Read(Adt.Replace("\r", "\n"));
+            Assert.Equal(Adt, msg.ToString());
+        }
+
+        [Fact]
+        public unsafe void NonAsciiMessageIsWrittenWhole()
+        {
+            string text = Adt.Replace("DOE^JOHN", "M\u00dcLLER^J\u00d6RG");
+            byte[] buf = new byte[1000];
+            int n;
+            fixed (byte* p = buf)
+                n = Read(text).WriteHL7Message(p, buf.Length);
+            Assert.Equal(text, System.Text.Encoding.Default.GetString(buf, 0, n));
+        }
+
+        [Fact]
+        public void RulesWithBracketsAreReadOrTheirErrorReported()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.Copy(Path.Combine(Folder, "segDefs.251"), Path.Combine(dir, "segDefs.251"));
+            // A bracket of plain segments at the end, a group name holding the next bracket's
+            // segment, and a bracket left open.
+            File.WriteAllText(Path.Combine(dir, "msgRules.251"),
+                "ADTA01:MSH EVN PID [PV1 PV2]\nORUR01:MSH PID {OBR OBX} OBR_OBX [OBX]\nADTA02:MSH [PID\n");
+            IFlavor flavor = FlavorFactory.CreateFlavor(dir, ".251", "\r");
+            Directory.Delete(dir, true);
+
+            IMessage msg = flavor.CreateMessage();
+            msg.Read(Adt + "PV2|1\r");
+            Assert.Equal(Adt + "PV2|1\r", msg.ToString());
+            Assert.Contains("<OBR_OBX IndexPath=\"OBR_OBX\"><OBR", msg.WriteMessageStructureToXML("ORUR01"));
+            Assert.Throws<ReadException>(() => flavor.CreateMessage().Read(Adt.Replace("ADT^A01", "ADT^A02")));
+        }
     }
 }
