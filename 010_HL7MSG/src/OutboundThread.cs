@@ -238,6 +238,8 @@ namespace HL7MSG
 			}
 			catch (Exception ex)
 			{
+				// Not recorded: the row stays under way, so ProcessQueue marks it SentError.
+				row.Status = MessageStatus.Processing;
 				throw new Exception("Error updating QueueStatus: " + ex.ToString() + "; Queue id = " + row.Id.ToString());
 			}
 		}
@@ -260,6 +262,8 @@ namespace HL7MSG
 			}
 			catch (Exception ex)
 			{
+				// Not recorded: the row stays under way, so ProcessQueue marks it SentError.
+				row.Status = MessageStatus.Processing;
 				throw new Exception("Error updating QueueStatus: " + ex.ToString() + "; Queue id = " + row.Id.ToString());
 			}
 		}
@@ -289,6 +293,7 @@ namespace HL7MSG
 		private void ProcessQueue(List<QueueRow> queue, ConfigurationHandler config)
 		{
 			string prevApplicationName = "";
+			string prevApplicationFacility = "";
 			TcpClient client = null;
 			IClientConnection connection = null;
 
@@ -298,7 +303,8 @@ namespace HL7MSG
 
 				RemoteApplicationElement remEl = null;
 				// Work in queue for one remote application in one connection, reconnect on application change
-				if (!config.IsOutgoingHotFolder && config.LeaveConnectionOpened && row.Application_name != prevApplicationName)
+				if (!config.IsOutgoingHotFolder && config.LeaveConnectionOpened &&
+					(row.Application_name != prevApplicationName || row.Application_facility != prevApplicationFacility))
 				{
 					if (connection != null)
 					{
@@ -353,6 +359,7 @@ namespace HL7MSG
 						throw new Exception("An error occurred while creating MLPClientConnecion: " + ex.Message.ToString());
 					}
 					prevApplicationName = row.Application_name;
+					prevApplicationFacility = row.Application_facility;
 				}
 
 				#endregion Leave connection opened
@@ -387,6 +394,9 @@ namespace HL7MSG
 					else
 					{
 						string msgAckStr = "";
+						int index = -1;
+						// The remote application's own ACK setting judges the answer, as SendMessage reads it.
+						remEl = config.FindRemoteApplicationByNameAndFacility(row.Application_name, row.Application_facility, out index);
 						// send the message
 						retMessage = SendMessage(msg, config, row, connection, out msgAckStr);
 

@@ -280,5 +280,73 @@ namespace Service.Tests
             Assert.Contains("MSA|AA|MSG1", Send(port, string.Format(Adt, id)));
             Assert.Empty(Rows("ADT_PATIENT", "patient_id = '" + id + "'"));
         }
+
+        /// <summary>One message from the next connection to l, or "" when none comes.</summary>
+        static string Receive(TcpListener l)
+        {
+            if (!WaitFor(l.Pending))
+                return "";
+            using (TcpClient c = l.AcceptTcpClient())
+            {
+                c.ReceiveTimeout = 20000;
+                StringBuilder sb = new StringBuilder();
+                int ch;
+                while ((ch = c.GetStream().ReadByte()) != -1 && ch != 0x1c)
+                    sb.Append((char)ch);
+                return sb.ToString();
+            }
+        }
+
+        /// <summary>
+        /// One application name at two facilities (the queue reads names back trimmed), each on
+        /// its own port and sending no ACK: each queue row goes to its own facility, with or
+        /// without a kept connection, and is sent.
+        /// </summary>
+        [Theory]
+        [InlineData("false")]
+        [InlineData("true")]
+        public void OutboundQueueFollowsEachRemoteApplication(string connOpened)
+        {
+            int port = FreePort(), portB = FreePort();
+            TcpListener a = new TcpListener(IPAddress.Loopback, FreePort()), b = new TcpListener(IPAddress.Loopback, portB);
+            a.Start();
+            b.Start();
+            MakeFolder(((IPEndPoint)a.LocalEndpoint).Port, new string[] { "ListenerPort", port.ToString(), "ConnOpened", connOpened, "OutPollSeconds", "1", "RetryFreq", "0" });
+            Configuration config = ConfigurationManager.OpenExeConfiguration(Path.Combine(_folder, "HL7Service.exe"));
+            RemoteApplicationsList apps = ((RemoteApplicationsConfigurationHandler)config.Sections["RemoteApplications"]).RemoteApplications;
+            apps[0].ReceiveAcknowledge = false;
+            apps.Add(new RemoteApplicationElement { IsActive = true, Send = true, ReceiveAcknowledge = false, RemoteApplicationName = apps[0].RemoteApplicationName + " ",
+                RemoteApplicationFacility = "Other", RemoteApplicationHostName = "127.0.0.1", RemoteApplicationPort = portB.ToString(), AppConfigurationVersion = ".251", Version = "2.3" });
+            config.Save(ConfigurationSaveMode.Modified);
+            StartConsole();
+            Assert.True(WaitFor(() => Listening(port)));
+
+            string id = "S3" + Environment.TickCount;
+            Assert.Contains("MSA|AA|", Send(port, string.Format(Adt, id)));
+            Assert.Contains("PID|||" + id, Receive(a));
+            Assert.Contains("PID|||" + id, Receive(b));
+            string uid = Rows("ADT_PATIENT", "patient_id = '" + id + "'")[0]["patient_uid"].ToString();
+            Assert.True(WaitFor(() => Rows("HL7_QUEUE", "que_start_value = " + uid + " AND que_status = " + (int)MessageStatus.Sent + " AND que_retry_count = 1").Length == 2));
+            a.Stop();
+            b.Stop();
+        }
+
+        [Fact]
+        public void OutboundRowWhoseStatusIsNotWrittenIsMarkedError()
+        {
+            int port = FreePort();
+            MakeFolder(FreePort(), new string[] { "ListenerPort", port.ToString(), "IsOutgoingHotFolder", "true", "OutgoingHotFolderPath", "out", "OutPollSeconds", "1", "RetryFreq", "0" });
+            Directory.CreateDirectory(Path.Combine(_folder, "out"));
+            StartConsole();
+            Assert.True(WaitFor(() => Listening(port)));
+            // The database refuses to store the saved status.
+            DBService.ExecuteQuery("CREATE TRIGGER NOT_DONE BEFORE UPDATE ON HL7_QUEUE WHEN NEW.que_status = " + (int)MessageStatus.Done +
+                " BEGIN SELECT RAISE(ABORT, 'refused'); END", false);
+
+            string id = "S4" + Environment.TickCount;
+            Assert.Contains("MSA|AA|", Send(port, string.Format(Adt, id)));
+            string uid = Rows("ADT_PATIENT", "patient_id = '" + id + "'")[0]["patient_uid"].ToString();
+            Assert.True(WaitFor(() => Rows("HL7_QUEUE", "que_start_value = " + uid + " AND que_status = " + (int)MessageStatus.Error).Length == 1));
+        }
     }
 }
