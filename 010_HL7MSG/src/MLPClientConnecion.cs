@@ -80,9 +80,9 @@ namespace HL7MSG
         {
             try
             {
-                // Writability only shows that a send would not block; it does not detect a peer
-                // that has closed.
-                return _tcpClient.Client.Poll(1, SelectMode.SelectWrite); ;
+                // A socket that is readable but has no bytes available means the peer has closed
+                // the connection.
+                return !(_tcpClient.Client.Poll(1, SelectMode.SelectRead) && _tcpClient.Client.Available == 0);
             }
             catch (SocketException) { return false; };
         }

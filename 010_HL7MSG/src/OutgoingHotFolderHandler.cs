@@ -80,15 +80,13 @@ namespace HL7MSG
             FileName = FileName + AddZeroToDateValues((_CurrentCounterWithinTimeStamp++).ToString(), 2);
 
             string OutPath = SpecificOutFolder;
-            // The existence check runs only when a separator had to be appended, so a folder given
-            // with a trailing separator is used unchecked.
             if (OutPath.Length > 0 && OutPath[OutPath.Length - 1] != Path.DirectorySeparatorChar)
             {
                 OutPath = OutPath + Path.DirectorySeparatorChar;
-                if (!Directory.Exists(OutPath))
-                {
-                    OutPath = "";
-                }
+            }
+            if (OutPath.Length > 0 && !Directory.Exists(OutPath))
+            {
+                OutPath = "";
             }
 
             if (saveAsXMLV2)
@@ -133,7 +131,7 @@ namespace HL7MSG
         {
             if (Val.Length < NeededLength)
             {
-                for (int ii = 1; ii <= (NeededLength - Val.Length); ii++)
+                for (int ii = Val.Length; ii < NeededLength; ii++)
                 {
                     Val = "0" + Val;
                 }

@@ -182,10 +182,27 @@ namespace HL7MSG.Tests
             Assert.Equal(MessageStatus.Done, handler.SaveMessage(Parse(Adt), true, ""));
             Assert.Equal(Adt, File.ReadAllText(Directory.GetFiles(outDir, "*.hl7")[0]));
             Assert.Contains("<ADT_A01>", File.ReadAllText(Directory.GetFiles(outDir, "*.xml")[0]));
+            // Names keep their width: a millisecond below 10 is padded to three digits.
+            Assert.Equal("007", typeof(OutgoingHotFolderHandler).GetMethod("AddZeroToDateValues", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(handler, new object[] { "7", 3 }));
 
             // The queue reads back Ready and Error rows: a failed save must come back as Error.
             Directory.Delete(outDir, true);
             Assert.Equal(MessageStatus.Error, handler.SaveMessage(Parse(Adt), false, ""));
+        }
+
+        [Fact]
+        public void ClientConnectionSeesThatThePeerClosed()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (IClientConnection conn = new MLPClientConnecion(new TcpClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port)))
+            {
+                Assert.True(conn.IsConnected());
+                listener.AcceptTcpClient().Close();
+                listener.Stop();
+                Assert.True(WaitFor(() => !conn.IsConnected()));
+            }
         }
     }
 }
