@@ -166,9 +166,9 @@ namespace HL7MSG
             // field.
             if (explain != "")
             {
-                // A CR LF pair inside the text would break the segment structure, so each pair is
-                // replaced by a space.
-                ack.PutField(explain.Replace("\r\n", " "), 3, 0);
+                // A CR LF pair, or a lone CR or LF, inside the text would break the segment
+                // structure, so each is replaced by a space.
+                ack.PutField(explain.Replace("\r\n", " ").Replace('\r', ' ').Replace('\n', ' '), 3, 0);
             }
             return ack;
 

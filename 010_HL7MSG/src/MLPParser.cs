@@ -108,7 +108,10 @@ namespace HL7MSG
                         len = msg.WriteHL7Message(ptr + _envelopStart.Length, MaxMessageLength);
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    throw new Exception("Failed to write the message: " + ex.Message);
+                }
             }
             Array.Copy(_envelopEnd, 0, buff, _envelopStart.Length + len, _envelopEnd.Length);
             byte[] ret = new byte[_envelopStart.Length + len + _envelopEnd.Length];
