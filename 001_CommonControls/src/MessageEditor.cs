@@ -92,6 +92,7 @@ namespace CommonControls
             txtMessage.TextChanged -= new EventHandler(txtMessage_TextChanged);
             segParser = new SegmentsListParser(PathToFlavor + "segDefs" + MsgVersion);
             txtMessage.Text = "";
+            _curText = "";
             CurrCompStart = 1;
             CurrCompLength = 0;           
             _segNodes.Clear();
@@ -869,7 +870,7 @@ namespace CommonControls
                 {
                     CharCount += (txtMessage.Lines[i].Length + 2);
                 }
-                else if (i + 1 <= LastSegNum)
+                else if (SegCount < LastSegNum || (SegCount == LastSegNum && txtMessage.Lines[i] != ""))
                 {
                     toSelect += (txtMessage.Lines[i].Length + 2);
                 }
@@ -911,9 +912,9 @@ namespace CommonControls
         }
 
         /// <summary>
-        /// _curText is "" only after MessageEditorInit or once the box was emptied. The first text
-        /// then entered or pasted is normalised with the handler detached, so the assignment does
-        /// not re-enter. Every change rebuilds the whole tree.
+        /// _curText is "" only after MessageEditorInit, StartNewMessage or once the box was emptied.
+        /// The first text then entered or pasted is normalised with the handler detached, so the
+        /// assignment does not re-enter. Every change rebuilds the whole tree.
         /// </summary>
         private void txtMessage_TextChanged(object sender, EventArgs e)
         {
@@ -945,7 +946,7 @@ namespace CommonControls
         /// </summary>
         private void selectAllField()
         {
-            if (tvStruct.SelectedNode != null)
+            if (tvStruct.SelectedNode != null && tvStruct.SelectedNode.Tag != null)
             {
                 string index = tvStruct.SelectedNode.Tag.ToString();
                 if (index == "FieldSeparator")
@@ -1053,7 +1054,7 @@ namespace CommonControls
                 if (line.Length == 2) { f = 1; }
                 else
                 {
-                    for (int i = 0; i < line.Length - 1; i++)
+                    for (int i = 0; i < line.Length; i++)
                     {
                         if (CursorPosition <= size + line[i].Length)
                         {

@@ -22,7 +22,7 @@ namespace CommonControls
         {
             // The chosen type is handed back through AccessibleDescription. The caller reads it
             // after ShowDialog returns.
-            this.AccessibleDescription = lbMsgTypes.SelectedItem.ToString();
+            this.AccessibleDescription = lbMsgTypes.SelectedItem?.ToString();
             this.Close();
         }
 

@@ -89,7 +89,7 @@ namespace CommonControls
 
 				// An independent event tree keeps its own structure and is not rebuilt from the
 				// message.
-				if (ReloadStructure && EventTypeStructureView.IsIndependent == false)
+				if (ReloadStructure && EventTypeStructureView != null && EventTypeStructureView.IsIndependent == false)
 					EventTypeStructureView.LoadEventStructure(MessageStructureView.EventTypes);
 				// The first event type is offered as the selection, or an empty string when the
 				// message yields none.

@@ -390,8 +390,9 @@ namespace CommonControls
 							}
 						}
 					}
-				// When nothing matched, the previous selection stays and its path is read again.
-				if (_MyTreeView.SelectedNode != null)
+				// When nothing matched, the previous selection stays and its path is read again; a
+				// node with a string tag gives no path.
+				if (_MyTreeView.SelectedNode != null && _MyTreeView.SelectedNode.Tag is MessageNodeInfo)
 					_SelectedEvStructurePath = (_MyTreeView.SelectedNode.Tag as MessageNodeInfo).IndexPathInEventStructure;
 				else
 					_SelectedEvStructurePath = "";

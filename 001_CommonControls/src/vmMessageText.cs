@@ -42,7 +42,7 @@ namespace CommonControls
         //***********************************************************************
         public void StartNewMessage()
         {
-            CurrCompStart = 1; CurrCompLength = 0;
+            CurrCompStart = 1; CurrCompLength = 0; _curText = "";
             // Editor mode unhooks TextChanged while clearing, so clearing does not mark the
             // message edited or reload the tree.
             if (MessageViewType == MessageViewType.Editor)

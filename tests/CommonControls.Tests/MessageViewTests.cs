@@ -194,5 +194,79 @@ namespace CommonControls.Tests
             Assert.StartsWith("MSH|^~\\&|SENDER", tested);
             File.Delete(msgFile);
         }
+
+        static void Raise(Control c, string on)
+        {
+            typeof(Control).GetMethod(on, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
+        }
+
+        [Fact]
+        public void EditorFieldWithNoNodeAndTextPastedAfterANewMessage()
+        {
+            Editor(Folder).LoadMessage(Adt.Replace("120000\rPID", "120000|||||||X\rPID"), Folder, ".251", "\r", true, false);
+            TreeView msgTree = Find<TreeView>("tvStruct");
+            TextBox text = Find<TextBox>("txtMessage");
+            // The root stays selected when the caret is in a field past the segment's definition.
+            msgTree.SelectedNode = msgTree.Nodes[0];
+            text.SelectionStart = text.Text.IndexOf("|X") + 2;
+            Raise(text, "OnClick");
+            Assert.Same(msgTree.Nodes[0], msgTree.SelectedNode);
+
+            // Text pasted into the box after StartNewMessage is cleaned as loaded text is.
+            _view.StartNewMessage(".251", "\r");
+            text.Text = Adt;
+            Assert.Equal(Adt.Replace("\r", "\r\n"), text.Text);
+            Assert.Equal("ADTA01", msgTree.Nodes[0].Text);
+        }
+
+        [Fact]
+        public void MessageEditorSelectsNodesInTheTextAndFollowsTheCaret()
+        {
+            MessageEditor editor = new MessageEditor();
+            _form.Controls.Add(editor);
+            _form.Show();
+            editor.MessageEditorInit(Folder, ".251");
+            editor.LoadMessage(Adt, Folder, ".251");
+            TreeView tree = (TreeView)editor.Controls.Find("tvStruct", true)[0];
+            TextBox text = (TextBox)editor.Controls.Find("txtMessage", true)[0];
+            tree.SelectedNode = tree.Nodes[0];
+            Raise(text, "OnDoubleClick");
+
+            // A message node selects all its segments, also past a blank line.
+            text.Text = text.Text.Replace("EVN", "\r\nEVN");
+            tree.SelectedNode = tree.Nodes[0].Nodes[0];
+            Raise(text, "OnDoubleClick");
+            Assert.EndsWith("EVN|A01|20240101120000\r\nPID|1||12345^^^HOSP^MR||DOE^JOHN^A||19700101|M\r\nPV1|1|I|WARD^101^1", text.SelectedText);
+
+            text.SelectionStart = text.Text.LastIndexOf("|M") + 2;
+            Raise(text, "OnClick");
+            Assert.Equal("8. AdministrativeSex (IS)", tree.SelectedNode.Text);
+
+            editor.StartNewMessage(Folder, ".251");
+            text.Text = Adt;
+            Assert.Equal(Adt.Replace("\r", "\r\n"), text.Text);
+        }
+
+        [Fact]
+        public void MediatorWithoutEventTypeViewLoadsAMessage()
+        {
+            vmMediator mediator = new vmMediator();
+            mediator.TextView = new vmMessageText(mediator, MessageViewType.Editor, new TextBox());
+            TreeView tree = new TreeView();
+            mediator.MessageStructureView = new vmMessageStructure(mediator, MessageViewType.Editor, tree);
+            mediator.LoadMessage(Adt, Folder, ".251", "\r");
+            Assert.Equal("ADTA01", tree.Nodes[0].Text);
+        }
+
+        [Fact]
+        public void MsgTypeSelectionWithAnEmptyListChoosesNothing()
+        {
+            string empty = Path.GetTempFileName();
+            MsgTypeSelectionFrm frm = new MsgTypeSelectionFrm(empty, "ADT");
+            frm.Show();
+            ((Button)frm.Controls.Find("btnSelect", true)[0]).PerformClick();
+            Assert.Null(frm.AccessibleDescription);
+            File.Delete(empty);
+        }
     }
 }
