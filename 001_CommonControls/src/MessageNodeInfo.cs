@@ -137,6 +137,7 @@ namespace CommonControls
             _SegIdx = FromNode.SegmentIndex;
             _IndexPathInEventStructure = FromNode.IndexPathInEventStructure;
             _fldType = FromNode.FieldType;
+            _fldValue = FromNode.FieldValue;
 
             _ruleInfo = new MsgRule(FromNode.RuleInfo.Alias, FromNode.RuleInfo.Segment, FromNode.RuleInfo.MessageField, FromNode.RuleInfo.SequenceNum,
                           FromNode.RuleInfo.Component, FromNode.RuleInfo.Repetition, FromNode.RuleInfo.SubComponent, FromNode.RuleInfo.TableName,

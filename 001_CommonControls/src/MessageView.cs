@@ -243,12 +243,14 @@ namespace CommonControls
         {
             this.eventTypeStructureView.DeleteAllRulesByTable(rule, AllRules);
             messageStructureView.DeleteAllRulesByTable(rule, AllRules);
+            _CurrentRules.RemoveAll(r => rule.TableName == r.TableName && rule.TableField == r.TableField);
         }
 
         public void DeleteRule(MsgRule rule, bool RebuildOutputMessage = false)
         {
             this.eventTypeStructureView.DeleteRule(rule);
             messageStructureView.DeleteRule(rule);
+            _CurrentRules.RemoveAll(r => MsgRule.IsEqual(r, rule));
         }
 
         public void UpdateMessage()
@@ -679,7 +681,7 @@ namespace CommonControls
             }
             if (_BeforeSelectEventTypeHandler != null)
             {
-                _BeforeSelectEventTypeHandler(evType);
+                _BeforeSelectEventTypeHandler(_CurrentEventType);
             }
             LoadStructure(evType, null, true, FromSourceSwitch, ReloadStructure, FromSelection);
         }
@@ -848,7 +850,9 @@ namespace CommonControls
                 _SetEditedSavedValuesHandler(true);
             }
 
+            OpenHL7MessageFromFile(_openedFiles[0].PathToFile, FromSelection);
             cmbLoadedFiles.SelectedValue = _openedFiles[0].PathToFile;
+            _CurrentFilePath = _openedFiles[0].PathToFile;
         }
 
         private void ResetAllOpenedFilesToInactive()

@@ -204,7 +204,7 @@ namespace CommonControls
                     FieldType = mni.FieldType;
                     FieldValue = mni.FieldValue;
                     IndexPathInEventStructure = mni.IndexPathInEventStructure;
-                    Comment = mni.RuleInfo.Comment;
+                    Comment = rule.Comment;
                 }
                 ret = new MessageNodeInfo(TotalIndex,
                                                 FieldIndex, SegmentIndex, IndexPathInEventStructure, FieldType,

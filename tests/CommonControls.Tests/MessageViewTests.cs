@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -267,6 +268,57 @@ namespace CommonControls.Tests
             ((Button)frm.Controls.Find("btnSelect", true)[0]).PerformClick();
             Assert.Null(frm.AccessibleDescription);
             File.Delete(empty);
+        }
+
+        [Fact]
+        public void MapperOpensTheFirstFileReportsTheTypeLeftAndKeepsDeletedRulesOut()
+        {
+            string msgFile = Path.Combine(Path.GetTempPath(), "cc_" + Guid.NewGuid().ToString("N") + ".hl7");
+            string other = msgFile + "2.hl7";
+            File.WriteAllText(msgFile, Adt);
+            File.WriteAllText(other, Adt.Replace("DOE", "ROE"));
+            DAL.DBService.LoadCurrentDBService("Data Source=" + Folder + "DicomServer.db; Version=3;", "SQLite");
+            HL7Rules rules = new HL7Rules("built-in");
+            string err = "";
+            rules.ReloadRulesFromXML(Folder + "built_in_mapping.HL7KIT", ref err);
+            MessagesListParser types = new MessagesListParser(Folder + "msgRules.251");
+            types.ParseMessagesList();
+            List<string> leaving = new List<string>();
+
+            MessageView view = Show(MessageViewType.Mapper);
+            view.InitForMapping(
+                (r, fromSwitch, rebuild) =>
+                {
+                    rules.ReadRulesFromLoadedXML(RulesDirection.Inbound, view.SelectedEventType);
+                    // No file is flagged active.
+                    rules.OpenedFiles.Add(new OpenedMessageFile(msgFile, false));
+                    rules.OpenedFiles.Add(new OpenedMessageFile(other, false));
+                    foreach (MsgRule rule in rules.Rules) view.AddRule(rule);
+                    return rules.OpenedFiles;
+                },
+                () => { }, (rule, by) => { }, leaving.Add, asterisk => { }, source => { },
+                evType => view.LoadSelectedType(false), path => { }, text => { }, types.MsgNames);
+            view.UpdateEventTypesList(rules.Events);
+            view.MessageViewInit(Folder, ".251", "\r");
+            bool found;
+            view.LoadFirstRuleFromFile(rules, "", RulesDirection.Inbound, StructureSource.HL7, out found);
+            TreeView msgTree = Find<TreeView>("tvStruct");
+            Assert.Equal("Message is valid", Status);
+            Assert.StartsWith("ADTA01", msgTree.Nodes[0].Text);
+            Assert.DoesNotContain("ADTA01", leaving);
+
+            // A second rule on a field keeps its own comment; a copy of a node keeps its value.
+            MsgRule sex = new MsgRule("", "PID", "AdministrativeSex", 8, -1, -1, -1, "ADT_PATIENT", "sex_code", "ADTA01", "second");
+            Assert.Equal("second", view.AddRule(sex).RuleInfo.Comment);
+            Assert.Equal("M", new MessageNodeInfo((MessageNodeInfo)Node(msgTree, "PID", 7).Tag).FieldValue);
+
+            // A deleted rule does not come back when another file is chosen.
+            view.DeleteRule(sex);
+            Find<ComboBox>("cmbLoadedFiles").SelectedValue = other;
+            Assert.StartsWith("ROE^JOHN^A", Node(msgTree, "PID", 4).ToolTipText);
+            Assert.EndsWith("-> Inbound rule... ", Node(msgTree, "PID", 7).Text);
+            File.Delete(msgFile);
+            File.Delete(other);
         }
     }
 }
