@@ -269,6 +269,7 @@ namespace CommonControls
 
 				} catch (Exception) {
 					r = false;
+					_CurrentEventType = "";
 				} finally {
 					OnLoadMessageEnd();
 				}

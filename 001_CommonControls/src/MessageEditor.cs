@@ -261,6 +261,7 @@ namespace CommonControls
                         catch (System.Exception E)
                         {
                             lblStatus.Text = E.Message;
+                            throw;
                         }
                         CurMessTitle = structMess.GetMessageType();
                         curMessNode = new TreeNode(CurMessTitle);
@@ -759,7 +760,7 @@ namespace CommonControls
         /// </summary>
         private string ConvertFromXMLFormat(string ToConvert)
         {
-            return ToConvert.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&amp;", "&").Replace("&quot;", "\"").Replace("&apos;", "'");
+            return ToConvert.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'").Replace("&amp;", "&");
         }
 
         public int GetSpitterPosition()

@@ -123,6 +123,7 @@ namespace CommonControls
 						catch (Exception ex)
 						{
 							res = ex.Message;
+							throw;
 						}
 						CurEventSeparatorType = curIMessage.GetMessageType();
 						// ACK types not in MsgNames share one entry. Node text drops the carets,

@@ -104,7 +104,7 @@ namespace CommonControls
         {
             // "&lt;" and "&gt;" are replaced before "&amp;", so "&amp;lt;" ends as "&lt;" rather
             // than "<".
-            return ToConvert.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&amp;", "&").Replace("&quot;", "\"").Replace("&apos;", "'");
+            return ToConvert.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'").Replace("&amp;", "&");
         }
 
         /// <summary>
