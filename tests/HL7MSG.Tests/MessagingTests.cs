@@ -150,17 +150,7 @@ namespace HL7MSG.Tests
         [Fact]
         public void IncomingHotFolderFileIsProcessedAndDeleted()
         {
-            string inDir = Path.Combine(_dir, "in");
-            Directory.CreateDirectory(inDir);
-            Set("IsIncomingHotFolder", "true");
-            Set("IncomingHotFolderPath", inDir);
-            bool listening = false;
-            Logger.LogEventHandler onLog = e => listening |= e.Message.StartsWith("Inbound thread started");
-            Logger.LogEvent += onLog;
-            _thread = new InboundThread(_proc, _config);
-            _thread.Start();
-            Assert.True(WaitFor(() => listening));
-            Logger.LogEvent -= onLog;
+            string inDir = StartHotFolder();
 
             string tmp = Path.Combine(_dir, "msg.tmp");
             File.WriteAllText(tmp, Adt);
