@@ -378,13 +378,15 @@ namespace HL7MSG
 						row.Id.ToString(), row.Application_name, row.Application_facility, out altMessRoluesTable);
 
 					IMessage retMessage = null;
+					int index = -1;
+					// The row's remote application: its output folder, or its own ACK setting, which
+					// SendMessage reads too, judges the answer.
+					remEl = config.FindRemoteApplicationByNameAndFacility(row.Application_name, row.Application_facility, out index);
 
 					if (config.IsOutgoingHotFolder)
 					{
 						string dir4Outgoing = "";
-						int index = -1;
 						// An empty or missing output folder passes "" on to SaveMessage.
-						remEl = config.FindRemoteApplicationByNameAndFacility(row.Application_name, row.Application_facility, out index);
 						if (remEl != null && remEl.OutputFolder.Trim() != "")
 							dir4Outgoing = remEl.OutputFolder.Trim();
 
@@ -394,9 +396,6 @@ namespace HL7MSG
 					else
 					{
 						string msgAckStr = "";
-						int index = -1;
-						// The remote application's own ACK setting judges the answer, as SendMessage reads it.
-						remEl = config.FindRemoteApplicationByNameAndFacility(row.Application_name, row.Application_facility, out index);
 						// send the message
 						retMessage = SendMessage(msg, config, row, connection, out msgAckStr);
 

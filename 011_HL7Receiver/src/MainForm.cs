@@ -218,13 +218,13 @@ namespace HL7Receiver
             // one) the stored version is passed, as the listener reads it from config.
             fsProcess.Configuration = new ProcessConfiguration(chbSaveMess.Checked, txtPathToSaveFiles.Text, chbSaveHL7.Checked, chbSaveXML.Checked,
                 RunExe, txtPathToExe.Text, chbHL7Param.Checked, chbXMLParam.Checked, chbSendNonACKResponse.Checked, _altRespMessBuffer, chbSaveXMLV2.Checked, chbXMLParamV2.Checked, 
-                PathToVers, Convert.ToString(cbMessageConfiguratuionVersions.SelectedItem ?? config.AppSettings.Settings["MsgConfigVersion"]?.Value), ConfigurationHandler.GetSegmentSeparator(txtSegmentSeparator.Text.Trim()));
+                PathToVers, SelectedMsgVersion(), ConfigurationHandler.GetSegmentSeparator(txtSegmentSeparator.Text.Trim()));
             // File logging starts before the listener, so the "listener started" line is also
             // written to the file.
             if (chbSaveLogToFile.Checked)
             {
                 //turn Log on                
-                fsProcess.StartLogToFile(txtLogFilePath.Text + (txtLogFilePath.Text == "" || txtLogFilePath.Text.EndsWith("\\") ? "" : "\\") + _logFileName);
+                fsProcess.StartLogToFile(LogFilePath());
             }
             // Reset Listener port and Segment Separator because we can already overrided it in the file
             if (AfterStop)
@@ -466,17 +466,33 @@ namespace HL7Receiver
             if (Directory.Exists(txtLogFilePath.Text))
             {
                 // Stops the current file, also a paused one, so that logging resumes in the new
-                // folder. The file name stays the same; a typed folder may lack its trailing
-                // backslash.
+                // folder. The file name stays the same.
                 fsProcess.StopLogToFile();
                 if (chbSaveLogToFile.Checked)
                 {
-                    fsProcess.StartLogToFile(txtLogFilePath.Text + (txtLogFilePath.Text == "" || txtLogFilePath.Text.EndsWith("\\") ? "" : "\\") + _logFileName);
+                    fsProcess.StartLogToFile(LogFilePath());
                 }
                 // Only the in-memory config is updated here. The file is written by
                 // SaveAllConfigValues.
                 ResetOneSettingValue("LogFile", txtLogFilePath.Text);
             }
+        }
+
+        /// <summary>
+        /// The log file in the chosen folder; a typed folder may lack its trailing backslash.
+        /// </summary>
+        private string LogFilePath()
+        {
+            return txtLogFilePath.Text + (txtLogFilePath.Text == "" || txtLogFilePath.Text.EndsWith("\\") ? "" : "\\") + _logFileName;
+        }
+
+        /// <summary>
+        /// The selected message configuration version, or the stored one when none is selected
+        /// (no "msgRules.*" file for it), as the listener reads it from config.
+        /// </summary>
+        private string SelectedMsgVersion()
+        {
+            return Convert.ToString(cbMessageConfiguratuionVersions.SelectedItem ?? config.AppSettings.Settings["MsgConfigVersion"]?.Value);
         }
 
         /// <summary>
@@ -954,7 +970,7 @@ namespace HL7Receiver
             if ((fsProcess.LogStream == null) && (chbSaveLogToFile.Checked))
             {
                 //not started, starting first time
-                fsProcess.StartLogToFile(txtLogFilePath.Text + (txtLogFilePath.Text == "" || txtLogFilePath.Text.EndsWith("\\") ? "" : "\\") + _logFileName);
+                fsProcess.StartLogToFile(LogFilePath());
             }
             else
             {
@@ -1040,7 +1056,7 @@ namespace HL7Receiver
                 SetACKTabControls(true);
                 // The editor is initialised with the currently selected version (the stored one
                 // when none is selected) and segment separator.
-                messageEditor.MessageViewInit(PathToVers, Convert.ToString(cbMessageConfiguratuionVersions.SelectedItem ?? config.AppSettings.Settings["MsgConfigVersion"]?.Value), ConfigurationHandler.GetSegmentSeparator(txtSegmentSeparator.Text.Trim()));
+                messageEditor.MessageViewInit(PathToVers, SelectedMsgVersion(), ConfigurationHandler.GetSegmentSeparator(txtSegmentSeparator.Text.Trim()));
             }
             else
             {
@@ -1079,7 +1095,7 @@ namespace HL7Receiver
                 messageEditor.Edited = false;
                 // The bytes are decoded as UTF-8 for display. _altRespMessBuffer keeps the raw
                 // bytes, and these bytes are what CreateInboundThread passes as the response.
-                messageEditor.LoadMessage(ASCIIEncoding.UTF8.GetString(_altRespMessBuffer), PathToVers, Convert.ToString(cbMessageConfiguratuionVersions.SelectedItem ?? config.AppSettings.Settings["MsgConfigVersion"]?.Value), ConfigurationHandler.GetSegmentSeparator(txtSegmentSeparator.Text.Trim()), true, false );
+                messageEditor.LoadMessage(ASCIIEncoding.UTF8.GetString(_altRespMessBuffer), PathToVers, SelectedMsgVersion(), ConfigurationHandler.GetSegmentSeparator(txtSegmentSeparator.Text.Trim()), true, false );
                 txtAltACKFile.Text = FName;
                 toolTips.SetToolTip(txtAltACKFile, FName);
             }
