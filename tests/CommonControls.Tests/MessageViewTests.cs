@@ -40,6 +40,36 @@ namespace CommonControls.Tests
             return _view;
         }
 
+        // As the README's Mapper example: the built-in inbound rules, with these message files opened
+        // for the first event type.
+        MessageView Mapper(BeforeSelectEventTypeHandler leaving, ExecuteInboundTestHandler tested, params OpenedMessageFile[] files)
+        {
+            DAL.DBService.LoadCurrentDBService("Data Source=" + Folder + "DicomServer.db; Version=3;", "SQLite");
+            HL7Rules rules = new HL7Rules("built-in");
+            string err = "";
+            rules.ReloadRulesFromXML(Folder + "built_in_mapping.HL7KIT", ref err);
+            MessagesListParser types = new MessagesListParser(Folder + "msgRules.251");
+            types.ParseMessagesList();
+
+            MessageView view = Show(MessageViewType.Mapper);
+            view.InitForMapping(
+                (r, fromSwitch, rebuild) =>
+                {
+                    rules.ReadRulesFromLoadedXML(RulesDirection.Inbound, view.SelectedEventType);
+                    rules.OpenedFiles.AddRange(files);
+                    foreach (MsgRule rule in rules.Rules) view.AddRule(rule);
+                    return rules.OpenedFiles;
+                },
+                () => { }, (rule, by) => { }, leaving, asterisk => { }, source => { },
+                evType => view.LoadSelectedType(false), path => { }, tested, types.MsgNames);
+            view.UpdateEventTypesList(rules.Events);
+            view.MessageViewInit(Folder, ".251", "\r");
+            bool found;
+            view.LoadFirstRuleFromFile(rules, "", RulesDirection.Inbound, StructureSource.HL7, out found);
+            Assert.True(found);
+            return view;
+        }
+
         // As HL7Receiver's MainForm: SetViewMode on load, MessageViewInit, then LoadMessage.
         MessageView Editor(string definitions)
         {
@@ -158,34 +188,10 @@ namespace CommonControls.Tests
         {
             string msgFile = Path.Combine(Path.GetTempPath(), "cc_" + Guid.NewGuid().ToString("N") + ".hl7");
             File.WriteAllText(msgFile, Adt);
-            DAL.DBService.LoadCurrentDBService("Data Source=" + Folder + "DicomServer.db; Version=3;", "SQLite");
-            HL7Rules rules = new HL7Rules("built-in");
-            string err = "";
-            rules.ReloadRulesFromXML(Folder + "built_in_mapping.HL7KIT", ref err);
-            MessagesListParser types = new MessagesListParser(Folder + "msgRules.251");
-            types.ParseMessagesList();
             string tested = null;
 
-            MessageView view = Show(MessageViewType.Mapper);
-            view.InitForMapping(
-                (r, fromSwitch, rebuild) =>
-                {
-                    rules.ReadRulesFromLoadedXML(RulesDirection.Inbound, view.SelectedEventType);
-                    rules.OpenedFiles.Add(new OpenedMessageFile(msgFile, true));
-                    foreach (MsgRule rule in rules.Rules) view.AddRule(rule);
-                    return rules.OpenedFiles;
-                },
-                () => { }, (rule, by) => { }, leaving => { }, asterisk => { }, source => { },
-                evType => view.LoadSelectedType(false),
-                path => { },
-                text => tested = text,
-                types.MsgNames);
-            view.UpdateEventTypesList(rules.Events);
-            view.MessageViewInit(Folder, ".251", "\r");
-            bool found;
-            view.LoadFirstRuleFromFile(rules, "", RulesDirection.Inbound, StructureSource.HL7, out found);
+            MessageView view = Mapper(leaving => { }, text => tested = text, new OpenedMessageFile(msgFile, true));
 
-            Assert.True(found);
             Assert.Equal("ADTA01", view.SelectedEventType);
             Assert.Equal("Message is valid", Status);
             Assert.True(Find<TextBox>("txtMessage").ReadOnly);
@@ -277,31 +283,10 @@ namespace CommonControls.Tests
             string other = msgFile + "2.hl7";
             File.WriteAllText(msgFile, Adt);
             File.WriteAllText(other, Adt.Replace("DOE", "ROE"));
-            DAL.DBService.LoadCurrentDBService("Data Source=" + Folder + "DicomServer.db; Version=3;", "SQLite");
-            HL7Rules rules = new HL7Rules("built-in");
-            string err = "";
-            rules.ReloadRulesFromXML(Folder + "built_in_mapping.HL7KIT", ref err);
-            MessagesListParser types = new MessagesListParser(Folder + "msgRules.251");
-            types.ParseMessagesList();
             List<string> leaving = new List<string>();
 
-            MessageView view = Show(MessageViewType.Mapper);
-            view.InitForMapping(
-                (r, fromSwitch, rebuild) =>
-                {
-                    rules.ReadRulesFromLoadedXML(RulesDirection.Inbound, view.SelectedEventType);
-                    // No file is flagged active.
-                    rules.OpenedFiles.Add(new OpenedMessageFile(msgFile, false));
-                    rules.OpenedFiles.Add(new OpenedMessageFile(other, false));
-                    foreach (MsgRule rule in rules.Rules) view.AddRule(rule);
-                    return rules.OpenedFiles;
-                },
-                () => { }, (rule, by) => { }, leaving.Add, asterisk => { }, source => { },
-                evType => view.LoadSelectedType(false), path => { }, text => { }, types.MsgNames);
-            view.UpdateEventTypesList(rules.Events);
-            view.MessageViewInit(Folder, ".251", "\r");
-            bool found;
-            view.LoadFirstRuleFromFile(rules, "", RulesDirection.Inbound, StructureSource.HL7, out found);
+            // No file is flagged active.
+            MessageView view = Mapper(leaving.Add, text => { }, new OpenedMessageFile(msgFile, false), new OpenedMessageFile(other, false));
             TreeView msgTree = Find<TreeView>("tvStruct");
             Assert.Equal("Message is valid", Status);
             Assert.StartsWith("ADTA01", msgTree.Nodes[0].Text);
